@@ -1,0 +1,34 @@
+using GameCore;
+using GameField;
+using UnityEngine;
+
+public class PlayerActionSetIllnessToFieldItem : PlayerAction
+{
+    private int itemCoordsX;
+    private int itemCoordsY;
+
+    public PlayerActionSetIllnessToFieldItem()
+    {
+    }
+
+    public PlayerActionSetIllnessToFieldItem(int x, int y, float waitAfter)
+    {
+        itemCoordsX = x;
+        itemCoordsY = y;
+        WaitAfter = waitAfter;
+    }
+
+    public override void InitiateAction()
+    {
+        if (Working) return;
+        Working = true;
+
+        FieldItem fieldItem = FieldLogicUtils.SaveGetItemFromGrid(itemCoordsX, itemCoordsY);
+        if (fieldItem != null)
+        {
+            GlobalSettings.IllItemsController.MarkItemWithIllnes(fieldItem);
+        }
+
+        Done = true;
+    }
+}
