@@ -53,7 +53,7 @@ public class PlayerActionMessageBox : PlayerAction
         var text = PlayerAction.TutorialUI.GetComponentsInChildren<Text>(true)[0];
         text.text = message;
 
-        if (Utils.NotIsNullOrEmpty(message) && Localisation.GetCurrentLanguage() == Localisation.Language.RUS)
+        if (Utils.NotIsNullOrEmpty(message) && Localisation.GetCurrentLanguage() == Supportedlanguages.Ru)
         {
             if (message.Length > 170)
             {

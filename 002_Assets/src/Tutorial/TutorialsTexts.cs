@@ -167,7 +167,7 @@ namespace GameCore
         public static Dictionary<Supportedlanguages, Dictionary<Tutorials, string[]>> TextsData =
             new Dictionary<Supportedlanguages, Dictionary<Tutorials, string[]>>
             {
-                {Supportedlanguages.EN,
+                {Supportedlanguages.En,
                     new Dictionary<Tutorials, string[]>
                     {
                         {Tutorials.GameplayBasics, GameplayBasicsEN},
@@ -183,7 +183,7 @@ namespace GameCore
                         {Tutorials.Puzzle1, Puzzle1EN}
                     }
                 },
-                {Supportedlanguages.RU,
+                {Supportedlanguages.Ru,
                     new Dictionary<Tutorials, string[]>
                     {
                         {Tutorials.GameplayBasics, GameplayBasicsRU},
@@ -204,7 +204,7 @@ namespace GameCore
         public static Dictionary<Supportedlanguages, Dictionary<Tutorials, string>> TutorialNames
             = new Dictionary<Supportedlanguages, Dictionary<Tutorials, string>>
             {
-                { Supportedlanguages.EN,
+                { Supportedlanguages.En,
                     new Dictionary<Tutorials, string>
                     {
                         {Tutorials.GameplayBasics, "Gameplay Basics"},
@@ -220,7 +220,7 @@ namespace GameCore
                         {Tutorials.Puzzle1, "Puzzle"}
                     }
                 },
-                { Supportedlanguages.RU,
+                { Supportedlanguages.Ru,
                     new Dictionary<Tutorials, string>
                     {
                         {Tutorials.GameplayBasics, "Как играть"},

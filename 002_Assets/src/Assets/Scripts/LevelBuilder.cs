@@ -153,7 +153,7 @@ namespace GameField
 
         private List<FieldItems> GenerateNewSimple()
         {
-            return currentLevel.Settings.LineGenerationController.GenerateLine(currentLevel.GameLines, 1);
+            return currentLevel.Settings.LineGenerationController.GenerateLine(currentLevel.GameLines, 1, true);
         }
 
         private List<FieldItems> GenerateNewSimple1()

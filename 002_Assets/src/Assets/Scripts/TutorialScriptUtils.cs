@@ -139,8 +139,11 @@ namespace GameCore
                     case 'W':
                         result.Add(new PlayerActionWait(valueTime));
                         break;
+                    case 'Z': // Z[x;y] - заражение
+                        var ill = lastT.Split(';');
+                        result.Add(new PlayerActionSetIllnessToFieldItem(int.Parse(ill[0]), int.Parse(ill[1]), valueTime));
+                        break;
                     case 'V':
-                    case 'Z':
                         break;
                 }
             }

@@ -14,7 +14,7 @@ namespace GameCore
         #region Formats
 
         private const string fmtMonsterImage = "I0'{0};{1};{2};{3};{4}'";
-        private const string fmtPutBonus = "B0'{0};{1}'";
+        private const string fmtPutBonus = "S0'{0};{1}'";
         private const string fmtPutIllItem = "Z0'{0};{1}'";
         private const string fmtShowTutorialMessage = "M'{0}'";
         private const string fmtShowTutorialMessageWithImages = "M'{0}'A0'HideAll' ";

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GameCore.Enums;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using ZDebug;
 namespace GameCore
 {
     public class LevelManager : ILevelManager

@@ -192,7 +192,7 @@ public class IllItemsController : MonoBehaviour {
 				var item = rndList[Random.Range(0, rndList.Count)];
 			
 				//якщо не хворий, не пустий, то заражаємо
-				if (!item.IllItem && item.ItemBonusType == FieldItems.BonusNone && currentLevel.GameGrid[line, col].ItemType != FieldItems.BonusWall)
+				if (!item.IllItem && item.ItemBonusType == BonusType.NotBonus && currentLevel.GameGrid[line, col].ItemType != FieldItems.BonusWall)
 				{
 					item.IllItem = true;
 					item.IllSpreadDelay = Random.Range(7, 15) * Random.Range( (int)currentLevelSettings.IllItemSpreadDelayMin, (int)currentLevelSettings.IllItemSpreadDelayMax) + 1;

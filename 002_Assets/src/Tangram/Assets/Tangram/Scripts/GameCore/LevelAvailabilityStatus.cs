@@ -1,6 +1,5 @@
 using UnityEngine;
 using GameCore.Enums;
-using GameCore.TO;
 
 namespace GameCore
 {
