@@ -20,8 +20,6 @@ namespace UnityEngine
             fullPathHash = Animator.StringToHash("Base Layer." + state.name);
             this.normalizedTime = normalizedTime;
             length = state.length;
-            loop = state.loop;
-            this.speedMultiplier = speedMultiplier;
             speed = state.speed * speedMultiplier;
         }
 
@@ -29,9 +27,7 @@ namespace UnityEngine
         public int fullPathHash { get; }
         public float normalizedTime { get; }
         public float length { get; }
-        public bool loop { get; }
         public float speed { get; }
-        public float speedMultiplier { get; }
         public bool IsName(string name) => Animator.StringToHash(name) is var h && (h == shortNameHash || h == fullPathHash);
     }
 
@@ -78,7 +74,6 @@ namespace UnityEngine
         readonly List<AnimatorState> states = new List<AnimatorState>();
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-        readonly Dictionary<int, int> ints = new Dictionary<int, int>();
         AnimatorState defaultStateValue, current, pending;
         float time, pendingTime;
 
@@ -117,10 +112,6 @@ namespace UnityEngine
         public float GetFloat(int id) => floats.TryGetValue(id, out var v) ? v : 0f;
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
         public void SetFloat(int id, float value) => floats[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => ints.TryGetValue(id, out var v) ? v : 0;
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
-        public void SetInteger(int id, int value) => ints[id] = value;
 
         // Taken at the animator's next evaluation (later in the same frame); the current state is not
         // restarted unless a normalizedTime is given.

@@ -54,11 +54,8 @@ namespace UnityEngine
             foreach (var a in components.OfType<Animator>().ToArray())
                 if (!a.destroyed && a.awoken && a.isActiveAndEnabled) a.Step(Time.deltaTime);
             Physics2D.Step(Time.deltaTime);
-            foreach (var d in delayedDestroys.Where(d => d.Value <= Time.now + 1e-5).ToArray())
-            {
-                delayedDestroys.Remove(d);
-                destroyQueue.Add(d.Key);
-            }
+            destroyQueue.AddRange(delayedDestroys.Where(d => d.Value <= Time.now + 1e-5).Select(d => d.Key));
+            delayedDestroys.RemoveAll(d => d.Value <= Time.now + 1e-5);
             for (var i = 0; i < destroyQueue.Count; i++) DestroyNow(destroyQueue[i]);
             destroyQueue.Clear();
             if (pendingScene != null) LoadScene(pendingScene);
@@ -205,11 +202,11 @@ namespace UnityEngine
                     return;
                 case GameObject g:
                     DestroyTree(g, g.activeInHierarchy);
-                    g.transform.parentTransform?.children.Remove(g.transform);
+                    g.transform.parentTransform?.children.RemoveAll(t => ReferenceEquals(t, g.transform));
                     return;
                 case Component c:
                     Kill(c, c.gameObject.activeInHierarchy);
-                    c.gameObject.components.Remove(c);
+                    c.gameObject.components.RemoveAll(x => ReferenceEquals(x, c));
                     return;
                 default:
                     obj.destroyed = true;

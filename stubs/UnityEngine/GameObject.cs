@@ -10,12 +10,7 @@ namespace UnityEngine
         internal bool activeSelfValue = true, dontDestroy, asset;
         Transform tr;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
-        public GameObject(string name, params Type[] components) : this(name, false)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool rect)
         {
@@ -29,8 +24,6 @@ namespace UnityEngine
         public Transform transform => tr;
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
-        public bool CompareTag(string t) => tag == t;
 
         public bool activeSelf => activeSelfValue;
         public bool activeInHierarchy => activeSelfValue && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
@@ -89,8 +82,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type) => components.Find(type.IsInstanceOfType);
-        public T[] GetComponents<T>() => components.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
+        internal T[] GetComponents<T>() => components.FindAll(c => c is T).ConvertAll(c => (T)(object)c).ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
@@ -114,7 +106,7 @@ namespace UnityEngine
             foreach (var child in g.tr.children) Collect(child.gameObject, includeInactive, list);
         }
 
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
             for (var t = tr; t != null; t = t.parent)
                 if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent<T>() is T found && found != null) return found;
@@ -146,7 +138,5 @@ namespace UnityEngine
                 if (!g.destroyed && !g.asset && g.tag == tag && g.activeInHierarchy) return g;
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
     }
 }

@@ -30,26 +30,20 @@ namespace UnityEngine
 
         // Destroy happens at the end of the frame, or at the end of the frame t seconds of game time later.
         public static void Destroy(Object obj, float t = 0f) => EngineLoop.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
             if (go != null) go.transform.root.gameObject.dontDestroy = true;
         }
 
-        public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-            (T)Clone(original, parent, instantiateInWorldSpace, null, null);
+        public static Object Instantiate(Object original) => Clone(original, null, null);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-            (T)Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Clone(original, parent, true, position, rotation);
+            (T)Clone(original, position, rotation);
 
         // Copies the GameObject hierarchy of the original with its components; references into the copied
         // hierarchy are remapped onto the copy. Fields are copied as Unity serializes them (see CopyFields).
-        static Object Clone(Object original, Transform parent, bool worldStays, Vector3? position, Quaternion? rotation)
+        static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var src = original as GameObject ?? (original as Component)?.gameObject;
@@ -65,18 +59,8 @@ namespace UnityEngine
             foreach (var pair in new List<KeyValuePair<object, object>>(map))
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, pair.Value, typeof(Component), map);
             root.name = src.name + "(Clone)";
-            var tr = root.transform;
-            if (parent == null) tr.localPosition = src.transform.position;
-            else
-            {
-                tr.SetParent(parent, false);
-                if (worldStays) tr.position = src.transform.position;
-            }
-            if (position.HasValue)
-            {
-                tr.position = position.Value;
-                tr.localRotation = rotation.Value;
-            }
+            root.transform.position = position ?? src.transform.position;
+            root.transform.rotation = rotation ?? src.transform.rotation;
             if (EngineLoop.inFrame) EngineLoop.AwakeTree(root);
             return (Object)map[original];
         }
@@ -87,7 +71,6 @@ namespace UnityEngine
             map[src] = go;
             map[src.transform] = go.transform;
             go.tag = src.tag;
-            go.layer = src.layer;
             go.activeSelfValue = src.activeSelf;
             go.transform.CopyLocal(src.transform);
             foreach (var c in src.components)

@@ -14,8 +14,7 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public Vector2 offset { get; set; }
-        public bool isTrigger { get; set; }
-        public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
+        internal Rigidbody2D attachedRigidbody => gameObject.GetComponentInParent<Rigidbody2D>();
 
         internal virtual Vector2 Size => new Vector2(0, 0);
     }
@@ -28,10 +27,10 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
+        static readonly Vector2 gravity = new Vector2(0, -9.81f);
         static readonly HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
 
-        // Each frame: bodies move by velocity and gravity; collider pairs that start to overlap get
+        // Each frame: bodies move by velocity (and gravity unless kinematic); collider pairs that start to overlap get
         // OnTriggerEnter2D on both objects, pairs that separate get OnTriggerExit2D. As in Unity, a pair needs a
         // Rigidbody2D on at least one side, and colliders of the same Rigidbody2D ignore each other.
         internal static void Step(float dt)
@@ -40,10 +39,11 @@ namespace UnityEngine
             foreach (var c in EngineLoop.components.ToArray())
             {
                 if (c.destroyed || !c.awoken || !c.gameObject.activeInHierarchy) continue;
-                if (c is Rigidbody2D rb && !rb.isKinematic)
+                if (c is Rigidbody2D rb)
                 {
-                    rb.velocity = rb.velocity + gravity * (rb.gravityScale * dt);
-                    rb.transform.position = rb.transform.position + (Vector3)(rb.velocity * dt);
+                    if (!rb.isKinematic) rb.velocity = rb.velocity + gravity * (rb.gravityScale * dt);
+                    if (rb.velocity.x != 0 || rb.velocity.y != 0)
+                        rb.transform.position = rb.transform.position + (Vector3)(rb.velocity * dt);
                 }
                 if (c is Collider2D col && col.enabled) colliders.Add(col);
             }

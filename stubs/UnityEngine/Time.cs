@@ -7,7 +7,7 @@ namespace UnityEngine
 
         public static float time => (float)now;
         public static float deltaTime { get; internal set; }
-        public static int frameCount { get; internal set; }
+        internal static int frameCount;
 
         internal static void Reset()
         {

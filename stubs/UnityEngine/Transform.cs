@@ -1,11 +1,10 @@
 // Stands in for the Unity engine: Transform hierarchy (translation and scale; rotation is only stored) and RectTransform.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentTransform;
         internal readonly List<Transform> children = new List<Transform>();
@@ -17,10 +16,9 @@ namespace UnityEngine
 
         public Vector3 localPosition { get => localPositionValue; set => localPositionValue = value; }
         public Vector3 localScale { get => localScaleValue; set => localScaleValue = value; }
-        public Quaternion localRotation { get => localRotationValue; set => localRotationValue = value; }
-        public Quaternion rotation { get => localRotationValue; set => localRotationValue = value; }
+        internal Quaternion rotation { get => localRotationValue; set => localRotationValue = value; }
 
-        public Vector3 lossyScale => parentTransform == null ? localScaleValue : Vector3.Scale(parentTransform.lossyScale, localScaleValue);
+        internal Vector3 lossyScale => parentTransform == null ? localScaleValue : Vector3.Scale(parentTransform.lossyScale, localScaleValue);
 
         public Vector3 position
         {
@@ -32,8 +30,8 @@ namespace UnityEngine
 
         static Vector3 Divide(Vector3 a, Vector3 b) => new Vector3(a.x / b.x, a.y / b.y, a.z / b.z);
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
-        public Transform root => parentTransform == null ? this : parentTransform.root;
+        public Transform parent => parentTransform;
+        internal Transform root => parentTransform == null ? this : parentTransform.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
@@ -53,6 +51,7 @@ namespace UnityEngine
 
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            if (ReferenceEquals(p, parentTransform)) return;
             var pos = position;
             var scale = lossyScale;
             parentTransform?.children.Remove(this);
@@ -83,8 +82,6 @@ namespace UnityEngine
         [Obsolete("FindChild has been deprecated. Use Find instead")]
         public Transform FindChild(string n) => Find(n);
 
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
-
         internal virtual void CopyLocal(Transform src)
         {
             localPositionValue = src.localPositionValue;
@@ -97,9 +94,6 @@ namespace UnityEngine
     {
         public Vector2 anchoredPosition { get; set; }
         public Vector2 sizeDelta { get; set; }
-        public Vector2 anchorMin { get; set; }
-        public Vector2 anchorMax { get; set; }
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
         internal RectTransform() { }
 
@@ -109,9 +103,6 @@ namespace UnityEngine
             if (!(src is RectTransform r)) return;
             anchoredPosition = r.anchoredPosition;
             sizeDelta = r.sizeDelta;
-            anchorMin = r.anchorMin;
-            anchorMax = r.anchorMax;
-            pivot = r.pivot;
         }
     }
 }

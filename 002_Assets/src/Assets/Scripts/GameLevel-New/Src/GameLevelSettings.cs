@@ -88,7 +88,6 @@ namespace GameCore
         {
             tutorialModeDisabled = true;
             UserInteractionEnabled = true;
-            GlobalSettings.Input.UserInteractionEnabled = true;
         }
     }
 }
