@@ -114,7 +114,7 @@ public class Session
         if (words.Length == 0) return Screen();
         var verb = words[0].ToLowerInvariant();
         var arg = string.Join(" ", words.Skip(1));
-        var scene = SceneManager.GetActiveScene().name;
+        var loads = Scenes.Loads;
         string error = null;
         switch (verb)
         {
@@ -134,7 +134,7 @@ public class Session
                 error = int.TryParse(verb, out _) ? Level(verb) : "unknown command '" + verb + "' (help lists them)";
                 break;
         }
-        if (SceneManager.GetActiveScene().name != scene) EngineLoop.Run(1f);   // the new scene settles (level start animation)
+        if (Scenes.Loads != loads) EngineLoop.Run(1f);   // a new scene settles (the level start animation)
         return (error == null ? "" : "?? " + error + "\n") + Screen();
     }
 

@@ -20,9 +20,13 @@ public static class Scenes
     public const float PlayerY = 0.45f;
     static SoundManager soundManager;
 
+    // How many scenes were built so far.
+    public static int Loads { get; private set; }
+
     // The scene loader: SceneManager.LoadScene(name) ends here.
     public static void Build(string name)
     {
+        Loads++;
         switch (name)
         {
             case "LevelList": LevelList(); break;
@@ -113,7 +117,7 @@ public static class Scenes
     }
 
     static void Stat(GameObject canvas, CommonStrings label, int value) =>
-        Label(label.ToString(), canvas, Localisation.GetString(label) + " " + value);
+        Label(label.ToString(), canvas, string.Join(" ", Localisation.GetString(label).Split((char[])null, StringSplitOptions.RemoveEmptyEntries)) + " " + value);
 
     static void GameScene()
     {
@@ -228,15 +232,15 @@ public static class Scenes
     static void PlayerAnimator(Animator a)
     {
         var idle = a.AddState("InitState", 1f, true, Smb<PlayerIdleBehavior>(), Reset(left: true, right: true, missing: true));
-        a.AddState("PushaBecomeFull", 0.5f, false, Smb<EatBehaviorBecomeFull>()).speedParameter = "GrabSpeedMulti";
-        a.AddState("PushaBecomeEmpty", 0.5f, false, (StateMachineBehaviour)ScriptableObject.CreateInstance("EatBehaviorBecomeEmpty"))
+        a.AddState("PushaBecomeFull", 0.4f, false, Smb<EatBehaviorBecomeFull>()).speedParameter = "GrabSpeedMulti";
+        a.AddState("PushaBecomeEmpty", 0.4f, false, (StateMachineBehaviour)ScriptableObject.CreateInstance("EatBehaviorBecomeEmpty"))
             .speedParameter = "GrabSpeedMulti";
         var eatAfterGrab = a.AddState("EatBonusAfterGrubOnFly", 0.4f, false, Smb<EatBehavior>(), Reset(eating: true))
-            .AddEvent(0f, "BeginEat").AddEvent(0.9f, "EndEat").AddEvent(1f, "OnGrabBonusEnd");
-        var grab = a.AddState("GrabBonusOnFly", 0.5f, false, Smb<BonusGabOnFlyBehaviour>()).AddTransition("MissingBonus", idle);
+            .AddEvent(0f, "BeginEat").AddEvent(0.9f, "EndEat").AddEvent(0.99f, "OnGrabBonusEnd");
+        var grab = a.AddState("GrabBonusOnFly", 1f, false, Smb<BonusGabOnFlyBehaviour>()).AddTransition("MissingBonus", idle);
         grab.next = eatAfterGrab;
         a.AddState("EatBonus", 0.3f, false, Smb<EatBehavior>(), Reset(eating: true))
-            .AddEvent(0f, "BeginEat").AddEvent(0.9f, "EndEat").AddEvent(1f, "OnGrabBonusEnd");
+            .AddEvent(0f, "BeginEat").AddEvent(0.9f, "EndEat").AddEvent(0.99f, "OnGrabBonusEnd");
         a.AddState("Player01EndGameWin", 1f, true);
         a.defaultState = idle;
     }
@@ -307,7 +311,7 @@ public static class Scenes
         go.AddComponent<MessageFS>();
         var text = Label("Text", go, "");
         go.AddComponent<MessageOnField>().txt = text;
-        go.AddComponent<Animator>().AddState("MessageShow", 2f).AddEvent(1f, "OnMessageDisplayed");
+        go.AddComponent<Animator>().AddState("MessageShow", 2f).AddEvent(0.99f, "OnMessageDisplayed");
         return go;
     }
 

@@ -1,4 +1,5 @@
 // What the screen shows, as text: the scene, the level list, the field, the player, points, messages and buttons.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -27,13 +28,13 @@ public static class ScreenText
         foreach (var name in new[] { "MessageFS(Clone)", "MessageFSRed(Clone)" })
         {
             var m = GameObject.Find(name);
-            if (m != null) sb.AppendLine("message: " + m.GetComponentInChildren<Text>().text);
+            if (m != null) sb.AppendLine("message: " + OneLine(m.GetComponentInChildren<Text>().text));
         }
         var root = GameObject.Find("CanvasNew") ?? GameObject.Find("Canvas");
         if (root == null) return sb.ToString();
         foreach (var t in root.GetComponentsInChildren<Text>())
             if (t.text != "" && !IsListItem(t) && t.transform.parent.GetComponent<Button>() == null)
-                sb.AppendLine("text: " + t.text.Replace("\r", "").Replace("\n", " / "));
+                sb.AppendLine("text: " + OneLine(t.text));
         var images = GameObject.Find("TutorialUI/Adittional");
         if (images != null)
         {
@@ -41,9 +42,11 @@ public static class ScreenText
             if (shown.Any()) sb.AppendLine("tutorial images: " + string.Join(", ", shown));
         }
         var buttons = root.GetComponentsInChildren<Button>().Where(b => !IsListItem(b)).Select(b => "[" + b.name + "]");
-        sb.AppendLine("buttons: " + string.Join(" ", buttons));
+        if (buttons.Any()) sb.AppendLine("buttons: " + string.Join(" ", buttons));
         return sb.ToString();
     }
+
+    static string OneLine(string text) => string.Join(" / ", text.Replace("\r", "").Split('\n', StringSplitOptions.RemoveEmptyEntries));
 
     static bool IsListItem(Component c) => c.transform.parent != null && c.transform.parent.parent != null
                                            && c.transform.parent.parent.name == "ListRoot";
@@ -57,11 +60,13 @@ public static class ScreenText
         return Enumerable.Range(0, root.childCount).Select(root.GetChild).Where(t => t.name != "Empty").ToList();
     }
 
+    const string Unlock = "unlock (full game)";
+
     public static string ItemState(Transform item)
     {
         if (item.Find("imgLock").gameObject.activeSelf) return "locked";
         if (item.Find("imgLvlDone").gameObject.activeSelf) return "passed";
-        return item.Find("txt").GetComponent<Text>().text == Localisation.GetString(CommonStrings.Unlock) ? "unlock (full game)" : "available";
+        return item.Find("txt").GetComponent<Text>().text == Localisation.GetString(CommonStrings.Unlock) ? Unlock : "available";
     }
 
     static void LevelList(StringBuilder sb)
@@ -71,9 +76,13 @@ public static class ScreenText
         for (var i = 0; i < items.Count; i++)
         {
             var item = items[i];
-            var line = $"{i + 1,3}  {item.Find("txt").GetComponent<Text>().text,-24} {ItemState(item)}";
+            var last = i;
+            while (ItemState(item) == Unlock && last + 1 < items.Count && ItemState(items[last + 1]) == Unlock) last++;
+            var number = last > i ? $"{i + 1}-{last + 1}" : (i + 1).ToString();
+            var line = $"{number,5}  {item.Find("txt").GetComponent<Text>().text,-24} {ItemState(item)}";
+            i = last;
             var stars = item.Find("StarPuzzlePanel");
-            if (stars != null && GlobalSettings.LastSelectedGameMode == GameMode.Puzzle && ItemState(item) != "unlock (full game)")
+            if (stars != null && GlobalSettings.LastSelectedGameMode == GameMode.Puzzle && ItemState(item) != Unlock)
                 line += "  stars " + Enumerable.Range(0, 3).Count(k => stars.GetChild(k).GetComponent<Image>().sprite?.name == "StarFill") + "/3";
             sb.AppendLine(line);
         }
@@ -84,7 +93,7 @@ public static class ScreenText
         var level = GlobalSettings.LevelManager.CurrentLevel;
         var st = level.Settings;
         var name = string.IsNullOrEmpty(st.Name) ? GlobalSettings.LevelManager.CurrentLevelWrapper.LevelName : st.Name;
-        sb.AppendLine($"== GameScene: {(level.IsTutorial ? "Tutorial" : st.GameMode.ToString())} {st.Number} \"{name}\" ==");
+        sb.AppendLine($"== GameScene: {GlobalSettings.LastSelectedGameMode} {st.Number} \"{name}\"{(level.IsTutorial ? " (tutorial)" : "")} ==");
         var line = $"points {level.Score.CurrentPoints}/{(st.PointsMax?.ToString() ?? "-")}";
         if (st.MaxMovesCount != null) line += $"   moves left {st.MaxMovesCount - level.Stats.Moves}";
         line += $"   time {level.Stats.Time:0.0}s";

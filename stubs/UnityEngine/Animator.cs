@@ -197,7 +197,7 @@ namespace UnityEngine
         void FireEvents(AnimatorState s, float from, float to)
         {
             foreach (var e in s.events)
-                for (var cycle = Math.Floor(from); cycle <= (s.loop ? Math.Floor(to) : 0); cycle++)
+                for (var cycle = Math.Max(0, Math.Floor(from)); cycle <= (s.loop ? Math.Floor(to) : 0); cycle++)
                     if (cycle + e.Key > from && cycle + e.Key <= to && !EngineLoop.SendToAll(gameObject, e.Value, null))
                         Debug.LogError("AnimationEvent '" + e.Value + "' has no receiver!");
         }

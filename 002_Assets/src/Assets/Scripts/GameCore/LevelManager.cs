@@ -259,7 +259,7 @@ namespace GameCore
 
             ServerLogic.InformServer(ServerLogMethod.RestartGame, this.currentGameMode.ToString(),
                 this.CurrentLevel.Settings.Number.ToString());
-            this.SkipLevelsUnitl(this.CurrentLevel.Settings.Number, this.currentGameMode);
+            this.CurrentLevelWrapper.GetLevelNew();
             if (CurrentLevel != null)
             {
                 if (CurrentLevel.IsTutorial && CurrentLevel.Settings.TutorialCanBeSkipped)

@@ -51,6 +51,7 @@ namespace GameCore
         public LevelScore Score { get; private set; }
         public LevelStats Stats { get; private set; }
         public bool IgnoreScore { get; set; }
+        // No level of the game is timed
         public float? TimeOut { get; private set; }
 
         // The jewels, coins, super foods and mushrooms falling in each line
@@ -61,9 +62,10 @@ namespace GameCore
             get { return Settings.TutorialMode; }
         }
 
+        // No new creatures while the tutorial script plays the level
         public bool ItemGenerationEnabled
         {
-            get { return Settings.ItemGenerationEnabled; }
+            get { return Settings.ItemGenerationEnabled && !IsTutorial; }
         }
 
         public Action AdditionalGUIHandler { get; set; }

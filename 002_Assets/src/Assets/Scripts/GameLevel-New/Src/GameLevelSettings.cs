@@ -52,10 +52,10 @@ namespace GameCore
         public bool UseOldGeneration { get; set; }
         public float DelayBeforeGenerateNewItems { get; private set; }
 
-        // No new lines without a generator, nor while the tutorial script plays the level
+        // Levels without a generator (puzzles, most tutorials) get no new lines
         public bool ItemGenerationEnabled
         {
-            get { return LineGenerationController != null && !TutorialMode; }
+            get { return LineGenerationController != null; }
         }
 
         public bool BonusGenerationEnabled { get; private set; }

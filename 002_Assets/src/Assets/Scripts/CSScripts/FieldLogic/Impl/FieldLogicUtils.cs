@@ -685,7 +685,7 @@ namespace GameField
 
 
                         SoundManager.PlaySound(Sounds.ActionBonusPepper, 0.2f);
-                        GlobalSettings.LevelManager.CurrentLevel.Score.RegisterChain(monster.ChainNumber, chainLength - 1, false, monster, initiator);
+                        GlobalSettings.LevelManager.CurrentLevel.Score.RegisterChain(monster.ChainNumber, pos > 0 && pos < GlobalSettings.LevelManager.CurrentLevel.GameLines - 1 ? chainLength - 1 : chainLength, false, monster, initiator);
                     }
 
                     break;
