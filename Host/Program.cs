@@ -73,7 +73,7 @@ public class Session
         AudioSource.Played += (source, clip) => current?.Log(source.name.ToLowerInvariant() + ": " + (clip == null ? "-" : clip.name));
     }
 
-    // Starts the game afresh (no progress) on the level list of the mode.
+    // Starts the engine afresh, with no saved progress, on the level list of the mode (the game's statics stay as they are).
     public Session(GameMode mode = GameMode.Adventure, int? seed = null, SystemLanguage language = SystemLanguage.English)
     {
         current = this;
