@@ -119,6 +119,8 @@ public class JobTests : IDisposable
         Assert.Equal(2, Stars(items[1]));
         Assert.All(items.Take(10).Where(i => i != items[1]), i => Assert.Equal("available", ScreenText.ItemState(i)));
         Assert.All(items.Take(10).Where(i => i != items[1]), i => Assert.Equal(0, Stars(i)));
+        Run("wait 1", "click ScrollDown", "wait 2.5"); // scrolled to the last passed level first, then the button moves the list
+        Assert.Equal(2f, GameObject.Find("ListRoot").transform.position.y);
 
         Run("esc", "click Tutorial");
         items = ScreenText.ListItems();
@@ -168,6 +170,8 @@ public class JobTests : IDisposable
         var player = GlobalSettings.Player.GetComponent<Animator>();
         Run("fire");
         Assert.True(Until(() => Level.Stats.JewelCaught > caught, 1.5f, false));
+        Assert.Equal(Math.Min(1f, Level.Score.CurrentPoints / 25f), // the points bar fills with the share of the goal
+            GameObject.Find("CanvasNew/PointsBar/pbFill").GetComponent<Image>().fillAmount);
         Assert.Contains(player.GetCurrentAnimatorStateInfo(0).shortNameHash, // the tongue caught it on the fly
             new[] { "GrabBonusOnFly", "EatBonusAfterGrubOnFly" }.Select(Animator.StringToHash));
 
@@ -500,6 +504,7 @@ public class JobTests : IDisposable
         Assert.True(music.isPlaying && music.volume < 1 && music.volume > 0); // fading out
         Run("wait 1");
         Assert.False(music.isPlaying);
+        Assert.Contains("music: stopped", log.ToString());
         log.Clear();
         Until(() => Level.Settings.Number == 10);
         Assert.DoesNotContain("sound:", log.ToString());

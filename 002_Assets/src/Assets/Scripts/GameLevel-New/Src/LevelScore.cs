@@ -34,6 +34,7 @@ namespace GameCore
             CurrentPoints = 0;
             chains.Clear();
             boostEndTime = 0;
+            ShowPoints();
         }
 
         public void RegisterChain(int chainNumber, int chainLength, bool foodChain, FieldItem monster,
@@ -117,6 +118,19 @@ namespace GameCore
         {
             CurrentPoints = points;
             level.Stats.Score = points;
+            ShowPoints();
+        }
+
+        // The points bar shows the share of the level's goal (a level with no goal leaves it as it is)
+        private void ShowPoints()
+        {
+            if (level.Settings.PointsMax == null)
+            {
+                return;
+            }
+
+            GameObject.Find("CanvasNew/PointsBar/pbFill").GetComponent<UnityEngine.UI.Image>().fillAmount =
+                Math.Min(1f, (float) CurrentPoints / level.Settings.PointsMax.Value);
         }
 
         private void Drop(string prefabName, DropKind kind, int row, Vector3 position, int points = 0,
