@@ -71,6 +71,7 @@ public class Session
             _ => type.ToString().ToLowerInvariant() + ": " + text
         });
         AudioSource.Played += (source, clip) => current?.Log(source.name.ToLowerInvariant() + ": " + (clip == null ? "-" : clip.name));
+        AudioSource.Stopped += source => current?.Log(source.name.ToLowerInvariant() + ": stopped");
     }
 
     // Starts the engine afresh, with no saved progress, on the level list of the mode (the game's statics stay as they are).

@@ -88,6 +88,7 @@ public static class Scenes
         ModeButton(canvas, "Adventure", GameMode.Adventure, CommonStrings.AdventureMode);
         ModeButton(canvas, "Puzzle", GameMode.Puzzle, CommonStrings.PuzzleMode);
         ModeButton(canvas, "Tutorial", GameMode.Tutorial, CommonStrings.Tutorials);
+        Btn("Music", canvas, () => GameSettings.AllowedToPlayMusic = !GameSettings.AllowedToPlayMusic);   // the sound toggle
     }
 
     static void ModeButton(GameObject canvas, string name, GameMode mode, CommonStrings label) =>

@@ -25,6 +25,7 @@ public static class ScreenText
         if (scene == "LevelList") LevelList(sb);
         else if (scene == "GameScene") Game(sb);
         else sb.AppendLine("== " + scene + " ==");
+        if (scene == "MainMenu") sb.AppendLine("music setting: " + (GameSettings.AllowedToPlayMusic ? "on" : "off"));
         foreach (var name in new[] { "MessageFS(Clone)", "MessageFSRed(Clone)" })
         {
             var m = GameObject.Find(name);
@@ -41,7 +42,7 @@ public static class ScreenText
             var shown = images.GetComponentsInChildren<RectTransform>().Where(r => r.parent == images.transform).Select(r => r.name);
             if (shown.Any()) sb.AppendLine("tutorial images: " + string.Join(", ", shown));
         }
-        var buttons = root.GetComponentsInChildren<Button>().Where(b => !IsListItem(b)).Select(b => "[" + b.name + "]");
+        var buttons = root.GetComponentsInChildren<Button>().Where(b => !IsListItem(b)).Select(b => "[" + b.name + ": " + b.GetComponentInChildren<Text>().text + "]");
         if (buttons.Any()) sb.AppendLine("buttons: " + string.Join(" ", buttons));
         return sb.ToString();
     }
@@ -86,6 +87,7 @@ public static class ScreenText
                 line += "  stars " + Enumerable.Range(0, 3).Count(k => stars.GetChild(k).GetComponent<Image>().sprite?.name == "StarFill") + "/3";
             sb.AppendLine(line);
         }
+        sb.AppendLine($"scroll: list offset {GameObject.Find("LevelListController").GetComponent<LevelListController>().ListRoot.transform.position.y:0.00}");
     }
 
     static void Game(StringBuilder sb)
@@ -94,7 +96,8 @@ public static class ScreenText
         var st = level.Settings;
         var name = string.IsNullOrEmpty(st.Name) ? GlobalSettings.LevelManager.CurrentLevelWrapper.LevelName : st.Name;
         sb.AppendLine($"== GameScene: {GlobalSettings.LastSelectedGameMode} {st.Number} \"{name}\"{(level.IsTutorial ? " (tutorial)" : "")} ==");
-        var line = $"points {level.Score.CurrentPoints}/{(st.PointsMax?.ToString() ?? "-")}";
+        var line = $"points {level.Score.CurrentPoints}/{(st.PointsMax?.ToString() ?? "-")}"
+                   + $" (bar {GameObject.Find("CanvasNew/PointsBar/pbFill").GetComponent<Image>().fillAmount * 100:0} %)";
         if (st.MaxMovesCount != null) line += $"   moves left {st.MaxMovesCount - level.Stats.Moves}";
         line += $"   time {level.Stats.Time:0.0}s";
         if (GlobalSettings.IsGameOnPause) line += "   PAUSED";
@@ -117,6 +120,11 @@ public static class ScreenText
             .Select(d => $"{d.Kind}{(d.Kind == DroppedScoreItemMB.DropKind.Jewel ? "(" + d.Points + ")" : "")} column {d.Row} y {d.transform.position.y:0.00}")
             .ToList();
         if (drops.Count > 0) sb.AppendLine("falling: " + string.Join("; ", drops));
+        var vines = GameObject.Find("Lianas").GetComponent<LianasController>();
+        var shown = Enumerable.Range(0, vines.transform.childCount).Where(i => vines.transform.GetChild(i).gameObject.activeSelf);
+        var lit = Enumerable.Range(0, vines.RowHighlights.Length).Where(i => vines.RowHighlights[i].color.a > 0).ToList();
+        sb.AppendLine($"background {GameObject.Find("Background").GetComponent<InGameBGController>().BGMain.sprite?.name}"
+                      + $"   vines shown {string.Join(" ", shown)}   highlighted vine {(lit.Count > 0 ? string.Join(" ", lit) : "none")}");
     }
 
     static string Cell(FieldItem f)

@@ -1,4 +1,5 @@
-// Stands in for the Unity engine: audio sources keep their state; nothing is heard, the host hears of it through Played.
+// Stands in for the Unity engine: audio sources keep their state; nothing is heard, the host hears of it through Played
+// and Stopped.
 using System;
 
 namespace UnityEngine
@@ -9,6 +10,9 @@ namespace UnityEngine
     {
         // Stand-in only: raised by Play and PlayOneShot so the host can log sounds and music.
         public static event Action<AudioSource, AudioClip> Played;
+
+        // Stand-in only: raised by Stop when the source was playing.
+        public static event Action<AudioSource> Stopped;
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1;
@@ -21,7 +25,12 @@ namespace UnityEngine
             Played?.Invoke(this, clip);
         }
 
-        public void Stop() => isPlaying = false;
+        public void Stop()
+        {
+            if (!isPlaying) return;
+            isPlaying = false;
+            Stopped?.Invoke(this);
+        }
 
         public void PlayOneShot(AudioClip clip) => Played?.Invoke(this, clip);
     }
