@@ -88,7 +88,9 @@ public static class Scenes
         ModeButton(canvas, "Adventure", GameMode.Adventure, CommonStrings.AdventureMode);
         ModeButton(canvas, "Puzzle", GameMode.Puzzle, CommonStrings.PuzzleMode);
         ModeButton(canvas, "Tutorial", GameMode.Tutorial, CommonStrings.Tutorials);
-        Btn("Music", canvas, () => GameSettings.AllowedToPlayMusic = !GameSettings.AllowedToPlayMusic);   // the sound toggle
+        var music = Btn("Music", canvas, null, GameSettings.AllowedToPlayMusic ? CommonStrings.SoundOn : CommonStrings.SoundOff);
+        music.onClick.AddListener(() => music.GetComponentInChildren<Text>().text = Localisation.GetString(   // the sound toggle
+            (GameSettings.AllowedToPlayMusic = !GameSettings.AllowedToPlayMusic) ? CommonStrings.SoundOn : CommonStrings.SoundOff));
     }
 
     static void ModeButton(GameObject canvas, string name, GameMode mode, CommonStrings label) =>
