@@ -88,9 +88,13 @@ public static class Scenes
         ModeButton(canvas, "Adventure", GameMode.Adventure, CommonStrings.AdventureMode);
         ModeButton(canvas, "Puzzle", GameMode.Puzzle, CommonStrings.PuzzleMode);
         ModeButton(canvas, "Tutorial", GameMode.Tutorial, CommonStrings.Tutorials);
-        var music = Btn("Music", canvas, null, GameSettings.AllowedToPlayMusic ? CommonStrings.SoundOn : CommonStrings.SoundOff);
-        music.onClick.AddListener(() => music.GetComponentInChildren<Text>().text = Localisation.GetString(   // the sound toggle
-            (GameSettings.AllowedToPlayMusic = !GameSettings.AllowedToPlayMusic) ? CommonStrings.SoundOn : CommonStrings.SoundOff));
+        CommonStrings Sound() => GameSettings.AllowedToPlayMusic ? CommonStrings.SoundOn : CommonStrings.SoundOff;
+        var music = Btn("Music", canvas, null, Sound());   // the sound toggle
+        music.onClick.AddListener(() =>
+        {
+            GameSettings.AllowedToPlayMusic = !GameSettings.AllowedToPlayMusic;
+            music.GetComponentInChildren<Text>().text = Localisation.GetString(Sound());
+        });
     }
 
     static void ModeButton(GameObject canvas, string name, GameMode mode, CommonStrings label) =>
