@@ -1,7 +1,12 @@
 using System;
 using System.Linq;
+using System.Threading;
+using GameCore;
+using GameCore.Entities;
 using GameCore.Enums;
 using GameField;
+using GameField.Enums;
+using UnityEngine;
 using Xunit;
 
 // Who eats whom, feeding until a creature pops, and what pops with it (FieldItem, FieldLogicUtils).
@@ -61,6 +66,37 @@ public class EatingRulesTests : IDisposable
         Field.Feed(level, full, 2);
         Assert.True(level.GameGrid[2, 0].ReadyToExplode);
         Assert.Equal(2, level.Stats.TotalCains);
+        Assert.Empty(Field.Errors);
+    }
+
+    // A creature's moves into and out of the mouth (FieldItemMB.MoveSpecial): one spat out looks spat on the move
+    // that follows, each time it is spat; one whose move is never ended by the mouth's animation stops after 1.5 s.
+    [Fact]
+    public void ASpatCreatureLooksSpatEachTime_AMoveTheMouthNeverEndsStopsAfterOneAndAHalfSeconds()
+    {
+        var red = GlobalSettings.MonsterStorageStatic.First(m => m.MonsterType == FieldItems.SmallRed).Sprites;
+        foreach (var state in new[] { FieldItemMB.ItemVisualState.MoveLine, FieldItemMB.ItemVisualState.Ungrab })
+            red.Add(new SpriteStateItem { State = state, FrameDelay = 0.1f, Sprites = new[] { new Sprite { name = state.ToString() } } });
+        var item = Field.Level("r").GameGrid[0, 0];
+        for (var spit = 0; spit < 2; spit++)
+        {
+            item.GOClass.MoveSpecial(item.GO.transform.position, false, MoveReason.GetItemFromStack);
+            EatBehaviorParams.Direction = GrabDirection.UnGrab;
+            EatBehaviorParams.FieldItemMBQueue.Dequeue()(); // the spit's animation ends
+            item.GOClass.Move(item.GO.transform.position - new Vector3(0, 1, 0), MoveReason.MoveLines);
+            EngineLoop.RunFrame();
+            Assert.Equal("Ungrab", item.GetSpriteRenderer.sprite.name);
+            EngineLoop.Run(1f);
+        }
+
+        var ended = false;
+        item.GOClass.MoveSpecial(item.GO.transform.position + new Vector3(0, 1, 0), true, MoveReason.PutItemToStack);
+        item.GOClass.MoovmentEnd = () => ended = true;
+        EngineLoop.Run(0.5f);
+        Assert.True(item.GOClass.IsMooving);
+        Thread.Sleep(1600);
+        EngineLoop.RunFrame();
+        Assert.True(ended && !item.GOClass.IsMooving);
         Assert.Empty(Field.Errors);
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -202,6 +203,22 @@ public class JobTests : IDisposable
         Assert.Equal("LEVEL 1", Level.Settings.Name);
         Assert.Equal(18, Count());
         Assert.False(Shown("CanvasNew/LooseGameMenu"));
+    }
+
+    // A jewel caught while creatures' moves into or out of the mouth wait for the mouth's animation (EatBehavior):
+    // the eating ends the first, the others wait for theirs.
+    [Fact]
+    public void Job2_ACaughtJewelEndsOneWaitingMoveAndLeavesTheRest()
+    {
+        Start(GameMode.Puzzle);
+        Run("2", "wait 1");
+        var ended = new List<int>();
+        EatBehaviorParams.FieldItemMBQueue.Enqueue(() => ended.Add(1));
+        EatBehaviorParams.FieldItemMBQueue.Enqueue(() => ended.Add(2));
+        Level.Score.OnDropItemCatched();
+        Run("wait 1");
+        Assert.Equal(new[] { 1 }, ended);
+        Assert.Single(EatBehaviorParams.FieldItemMBQueue);
     }
 
     [Fact]
@@ -436,6 +453,12 @@ public class JobTests : IDisposable
         Assert.Equal(points, Level.Score.CurrentPoints);
         Run("wait 1");
         Assert.Equal(points - 2, Level.Score.CurrentPoints); // held for 1.5 s
+        Run("fire", "wait 1"); // spat out
+        Assert.Null(Level.StackItem);
+        points = Level.Score.CurrentPoints;
+        GlobalSettings.IllItemsController.MarkItemWithIllnes(Lowest(Column));
+        Run("fire", "wait 1.4");
+        Assert.Equal(points, Level.Score.CurrentPoints); // the time counts afresh for each one held
     }
 
     [Fact]

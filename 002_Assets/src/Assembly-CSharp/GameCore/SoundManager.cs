@@ -92,7 +92,10 @@ namespace GameCore
 
         void IntStopBG()
         {
-
+            if (stoppingMusic != null)
+            {
+                StopCoroutine(stoppingMusic);
+            }
             stoppingMusic = StartCoroutine(StopBG());
         }
 

@@ -451,7 +451,7 @@ namespace GameField
         [UsedImplicitly]
         public void SaveAndExitOnPress()
         {
-            ServerLogic.InformServer(ServerLogMethod.Go2MM, (DateTime.Now - dtStart).Seconds.ToString());
+            ServerLogic.InformServer(ServerLogMethod.Go2MM, ((int)(DateTime.Now - dtStart).TotalSeconds).ToString());
 
             GlobalSettings.LevelManager.EndGame(GameEndReason.UserExitSave);
 
@@ -851,7 +851,7 @@ namespace GameField
                 case GameEndReason.NoFreeLines:
                 case GameEndReason.NoMoreMoves:
                     ServerLogic.InformServer(ServerLogMethod.GameLoose, currentLevel.Settings.GameMode.ToString(),
-                        currentLevel.Settings.Number.ToString(), (DateTime.Now - dtStart).Seconds.ToString());
+                        currentLevel.Settings.Number.ToString(), ((int)(DateTime.Now - dtStart).TotalSeconds).ToString());
                     StartCoroutine(BeginAnimationLevelEndLoosing());
                     break;
                 case GameEndReason.UserExitSave:
@@ -862,7 +862,7 @@ namespace GameField
                     StartCoroutine(BeginAnimationLevelEndWinning());
                     GameMode mode = currentLevel.IsTutorial ? GameMode.Tutorial : currentLevel.Settings.GameMode;
                     ServerLogic.InformServer(ServerLogMethod.GameWin, mode.ToString(),
-                        currentLevel.Settings.Number.ToString(), (DateTime.Now - dtStart).Seconds.ToString());
+                        currentLevel.Settings.Number.ToString(), ((int)(DateTime.Now - dtStart).TotalSeconds).ToString());
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();

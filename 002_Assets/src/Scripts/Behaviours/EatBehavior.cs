@@ -65,7 +65,7 @@ public class EatBehavior : StateMachineBehaviour
                 EatBehaviorParams.LastPositionCanBeUsed = false;
                 EatBehaviorParams.LastPositionOverride = false;
                 var isBrokePlayer = false;
-                if (EatBehaviorParams.FieldItemMBQueue.Count > 0)
+                if (!DqDone && EatBehaviorParams.FieldItemMBQueue.Count > 0)
                 {
                     OnEnd = EatBehaviorParams.FieldItemMBQueue.Dequeue();
                     isBrokePlayer = true;

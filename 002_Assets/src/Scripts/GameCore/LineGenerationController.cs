@@ -523,7 +523,8 @@ namespace GameCore
             {
                 return GenerateLine3(lineSize, bonusLimit);
             }
-            return GenerateLine2(lineSize, bonusLimit);
+            prevLine = GenerateLine2(lineSize, bonusLimit);
+            return prevLine;
         }
 
         private List<FieldItems> GenerateLine3(byte lineSize, byte bonusLimit1)

@@ -127,6 +127,7 @@ namespace GameCore.Tools
         {
             var fullName = String.Format("Prefabs/{0}", name);
             var obj = Resources.Load(fullName, typeof(GameObject));
+            if (obj == null) return null;
 
             var gameObject = UnityEngine.Object.Instantiate(obj) as GameObject;
             if (gameObject == null) return null;

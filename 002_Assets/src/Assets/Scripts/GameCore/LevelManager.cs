@@ -345,7 +345,7 @@ namespace GameCore
                 }
             }
 
-            GameLevel gl = new GameLevel(gls);
+            this.CurrentLevelWrapper.GetLevelNew();
             SceneManager.LoadScene("GameScene");
         }
         protected int PlayerLeftLifes { get; set; }

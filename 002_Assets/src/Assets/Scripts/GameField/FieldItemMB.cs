@@ -175,6 +175,9 @@ namespace GameField
                 StopItemContainsBonusAnimation();
                 return;
             }
+
+            StopItemContainsBonusAnimation();
+            StartItemContainsBonusAnimation(newBonusType);
         }
 
         public void OnIllItemChanged(bool currentIillItem, bool newVal)
@@ -249,6 +252,7 @@ namespace GameField
             });
             startTime = Time.time;
             startDT = DateTime.Now;
+            moovmentEndCalled = false;
             mooveDestination = destination;
             startPosition = tr.position;
             setOnMove(true, reason);
@@ -447,7 +451,7 @@ namespace GameField
                 {
                     if (!moovmentEndCalled)
                     {
-                        if ((DateTime.Now - startDT).Milliseconds > 1500)
+                        if ((DateTime.Now - startDT).TotalMilliseconds > 1500)
                         {
                             moovmentEndCalled = true;
                             if (MoovmentEnd != null)
@@ -536,6 +540,7 @@ namespace GameField
         {
             specialCase = false;
             tryDrawGrabTextureCalled = false;
+            tryDrawUnGrabTextureCalled = false;
         }
 
         private IEnumerator ReturnToIdleStateSpecial()

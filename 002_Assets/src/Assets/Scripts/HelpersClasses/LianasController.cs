@@ -62,6 +62,7 @@ namespace GameField
 
         private void Player_OnPlayerMoveStart(int initialRow)
         {
+            this.needToShow = -1;
             rh = StartCoroutine(RowHighlight(RowHighlights[ConvertRow(initialRow)], initialRow));
         }
 
@@ -70,6 +71,10 @@ namespace GameField
             while (true)
             {
                 yield return new WaitForSeconds(0.03f);
+                if (this.needToShow == currentRow)
+                {
+                    break;
+                }
 
                 var ca = sr.color;
                 ca.a -= 0.2f;

@@ -70,6 +70,10 @@ public class IllItemsController : MonoBehaviour {
 			}
 			
 		}
+		else
+		{
+			dtp = 0;
+		}
 		
 	}
 	
@@ -192,7 +196,7 @@ public class IllItemsController : MonoBehaviour {
 				var item = rndList[Random.Range(0, rndList.Count)];
 			
 				//якщо не хворий, не пустий, то заражаємо
-				if (!item.IllItem && item.ItemBonusType == BonusType.NotBonus && currentLevel.GameGrid[line, col].ItemType != FieldItems.BonusWall)
+				if (!item.IllItem && item.ItemBonusType == BonusType.NotBonus && item.ItemType != FieldItems.BonusWall)
 				{
 					item.IllItem = true;
 					item.IllSpreadDelay = Random.Range(7, 15) * Random.Range( (int)currentLevelSettings.IllItemSpreadDelayMin, (int)currentLevelSettings.IllItemSpreadDelayMax) + 1;

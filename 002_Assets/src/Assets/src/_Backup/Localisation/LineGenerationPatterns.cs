@@ -74,7 +74,6 @@ namespace GameCore
                 rCacheLineGenerationPatterns[cachekey] = result;
             }
 
-            Random rnd = new Random();
             double num = rnd.Next(1, 100);
 
             short sum = 0;
@@ -89,5 +88,6 @@ namespace GameCore
         }
 
         private static Dictionary<int, List<LineGenerationPattern>> rCacheLineGenerationPatterns;
+        private static readonly Random rnd = new Random();
     }
 }

@@ -969,7 +969,7 @@ namespace GameField
                     currentLevel.GameGrid[i, j].GOClass.Move(GridCordToField(i, j + 1), MoveReason.MoveLines, -1);
                     currentLevel.GameGrid[i, j + 1] = currentLevel.GameGrid[i, j];
                     currentLevel.ClearGridItem(i, j);
-                    lastRow = j;
+                    lastRow = Math.Min(lastRow, j);
                 }
             }
 
