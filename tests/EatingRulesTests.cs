@@ -78,6 +78,7 @@ public class EatingRulesTests : IDisposable
         foreach (var state in new[] { FieldItemMB.ItemVisualState.MoveLine, FieldItemMB.ItemVisualState.Ungrab })
             red.Add(new SpriteStateItem { State = state, FrameDelay = 0.1f, Sprites = new[] { new Sprite { name = state.ToString() } } });
         var item = Field.Level("r").GameGrid[0, 0];
+        EatBehaviorParams.Reset(); // no moves wait for the mouth, as PlayerMB starts it
         for (var spit = 0; spit < 2; spit++)
         {
             item.GOClass.MoveSpecial(item.GO.transform.position, false, MoveReason.GetItemFromStack);
