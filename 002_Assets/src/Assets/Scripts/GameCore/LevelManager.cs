@@ -323,7 +323,6 @@ namespace GameCore
                 return;
             }
             restarting = true;
-            GameLevelSettings gls = this.CurrentLevel.Settings;
             for (int y = 0; y < GlobalSettings.LevelManager.CurrentLevel.GameLines; y++)
             {
                 for (int x = 0; x < 7; x++)
