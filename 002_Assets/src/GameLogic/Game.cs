@@ -21,8 +21,7 @@ namespace GameCore
         [UsedImplicitly]
         public void OnGrabBonusEnd()
         {
-            var a = animator;
-            if (a != null) a.SetBool(animatorEatBonus, false);
+            if (animator != null) animator.SetBool(animatorEatBonus, false);
 
             var eatStars = gameObject.transform.FindChild("EatStars");
             if (eatStars != null)
@@ -50,7 +49,7 @@ namespace GameCore
         private AudioSource goPlayerAS;
 
 
-        private int animTrMoving;
+        private int animBoolMoving;
         private int animBoolIsFull;
         private int animBoolIsEmpty;
         private int animTrMoveRight;
@@ -74,8 +73,8 @@ namespace GameCore
         private bool isNeedGrabEmpty;
         private bool isNeedToCatchBonusStatePart2;
 
-        private bool workingOn;
-        private bool workingOn2;
+        private bool moveInProgress;
+        private bool grabInProgress;
 
         public bool PlayerMooveDone = true;
 
@@ -123,8 +122,8 @@ namespace GameCore
 
 
             #region Important stuffs
-            workingOn = false;
-            workingOn2 = false;
+            moveInProgress = false;
+            grabInProgress = false;
 
             GlobalSettings.Input.UserInput += ProcessInput;
             #endregion
@@ -218,7 +217,7 @@ namespace GameCore
                     animator.SetTrigger(animTrMoveRight);
                     animator.SetBool(animBoolMoveLeft, false);
                 }
-                animator.SetBool(animTrMoving, true);
+                animator.SetBool(animBoolMoving, true);
                 playerRow = GlobalSettings.Player1Row;
             }
 
@@ -252,7 +251,7 @@ namespace GameCore
             animBoolMoveLeft = Animator.StringToHash("MoveLeft1");
 
             // Mouth animations
-            animTrMoving = Animator.StringToHash("Mooving");
+            animBoolMoving = Animator.StringToHash("Mooving");
             animTrMoveRight = Animator.StringToHash("MoveRight");
             animTrMoveLeft = Animator.StringToHash("MoveLeft");
 
@@ -278,10 +277,10 @@ namespace GameCore
             animator.Play("InitState", 0);
         }
 
-        private void SetTongueVisability(bool tenabled)
+        private void SetTongueVisability(bool visible)
         {
-            Tongue.gameObject.SetActive(tenabled);
-            TongueEnd.gameObject.SetActive(tenabled);
+            Tongue.gameObject.SetActive(visible);
+            TongueEnd.gameObject.SetActive(visible);
         }
 
         private void InitPointsCache(ushort gamelines)
@@ -299,22 +298,22 @@ namespace GameCore
         {
             var row = GlobalSettings.Player1Row;
             int pos;
-            GameField.FieldItem ifm;
+            GameField.FieldItem fieldItem;
             if (currentLevel.StackItem == null)
             {
                 var hasBonuses = currentLevel.BonusRegistry.ContainsKey(row) && currentLevel.BonusRegistry[row].Count > 0;
-                var canGo = GameField.FieldLogicUtils.CanMooveItemToStack(currentLevel, row, out ifm, out pos);
+                var canGo = GameField.FieldLogicUtils.CanMooveItemToStack(currentLevel, row, out fieldItem, out pos);
 
-                DroppedScoreItemMB dr = null;
+                DroppedScoreItemMB bonusItem = null;
                 if (hasBonuses)
                 {
-                    dr = TryGetLowestBonusItem(null, row);
+                    bonusItem = TryGetLowestBonusItem(null, row);
                 }
 
-                if (dr)
+                if (bonusItem)
                 {
                     SoundManager.PlaySound(Enums.Sounds.PlayerEat, false);
-                    GrabBonusOnFly(dr.transform);
+                    GrabBonusOnFly(bonusItem.transform);
                 }
                 else
                 {
@@ -327,13 +326,13 @@ namespace GameCore
 
                         GameField.FieldLogicUtils.MooveItemToStack(currentLevel, row, pos);
 
-                        OnGrab(Enums.GrabDirection.Grab, ifm.ItemType);
+                        OnGrab(Enums.GrabDirection.Grab, fieldItem.ItemType);
                     }
-                    else if (ifm != null)
+                    else if (fieldItem != null)
                     {
                         GrabEmpty(row, pos);
 
-                        ifm.GOClass.TryGrab();
+                        fieldItem.GOClass.TryGrab();
                     }
                     else
                     {
@@ -352,7 +351,7 @@ namespace GameCore
                 var stackItem = currentLevel.StackItem;
                 if (stackItem.GOClass.IsMooving || stackItem.ReadyToExplode || stackItem.ReadyToConsume) return;
 
-                var canBeMoved = GameField.FieldLogicUtils.CanMooveItemFromStack(currentLevel, row, out ifm, out pos);
+                var canBeMoved = GameField.FieldLogicUtils.CanMooveItemFromStack(currentLevel, row, out fieldItem, out pos);
 
                 if (canBeMoved)
                 {
@@ -360,7 +359,7 @@ namespace GameCore
 
                     SoundManager.PlaySound(Enums.Sounds.MonsterEat, false);
 
-                    if (stackItem.CanBeEatenBy(ifm))
+                    if (stackItem.CanBeEatenBy(fieldItem))
                     {
                         GameField.FieldLogicUtils.MooveItemFromStackAndConsume(currentLevel, row, pos + 1);
                     }
@@ -372,7 +371,7 @@ namespace GameCore
                 }
                 else
                 {
-                    if (ifm != null && stackItem.CanBeEatenBy(ifm))
+                    if (fieldItem != null && stackItem.CanBeEatenBy(fieldItem))
                     {
                         Toggle(row, 0);
 
@@ -385,41 +384,41 @@ namespace GameCore
         }
 
 
-        private void ProcessInput(short ga, bool touchTriggerAction)
+        private void ProcessInput(short move, bool touchTriggerAction)
         {
-            dt += Time.deltaTime;
-            dta += Time.deltaTime;
+            timeSinceMove += Time.deltaTime;
+            timeSinceGrab += Time.deltaTime;
 
-            if (workingOn == false && dt > 0.2f && ga != 0)
+            if (moveInProgress == false && timeSinceMove > 0.2f && move != 0)
             {
                 if (transform.position.x >= playerMoovmentLimitMin && transform.position.x <= playerMoovmentLimitMax)
                 {
                     try
                     {
-                        workingOn = true;
-                        Player1ActionMoove(ga);
-                        dt = 0;
+                        moveInProgress = true;
+                        Player1ActionMoove(move);
+                        timeSinceMove = 0;
                     }
                     finally
                     {
-                        workingOn = false;
+                        moveInProgress = false;
                     }
                 }
             }
 
 
-            if (workingOn2 == false && dta > 0.1f && touchTriggerAction)
+            if (grabInProgress == false && timeSinceGrab > 0.1f && touchTriggerAction)
             {
                 try
                 {
-                    workingOn2 = true;
+                    grabInProgress = true;
                     Player1ActionGrab();
-                    dta = 0;
+                    timeSinceGrab = 0;
 
                 }
                 finally
                 {
-                    workingOn2 = false;
+                    grabInProgress = false;
                 }
             }
 
@@ -617,7 +616,7 @@ namespace GameCore
         private void MoveDone()
         {
             PlayerMooveDone = true;
-            animator.SetBool(animTrMoving, false);
+            animator.SetBool(animBoolMoving, false);
 
 
             if (OnPlayerMoveDone != null) OnPlayerMoveDone(playerRow);
@@ -667,8 +666,8 @@ namespace GameCore
             PlayerGOSR.flipX = false;
         }
 
-        private float dt = 1;
-        private float dta = 1;
+        private float timeSinceMove = 1;
+        private float timeSinceGrab = 1;
         private float playerMoovmentLimitMax = 1;
         private float playerMoovmentLimitMin = -1;
         private int plrSortOrder;

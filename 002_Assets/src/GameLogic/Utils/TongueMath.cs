@@ -9,11 +9,11 @@ namespace GameCore
         private static float tongueScaleOffset;
         private static float playerScaleY;
 
-        internal static void Init(float posY, float localY)
+        internal static void Init(float posY, float scaleY)
         {
             tongueWPosY = posY;
             tongueScaleOffset = CalculateTongueYOffsetInScalePoints(tongueWPosY);
-            playerScaleY = localY;
+            playerScaleY = scaleY;
         }
         internal static float CalculateTongueYOffsetInScalePoints(float tongueWorldPosition)
         {

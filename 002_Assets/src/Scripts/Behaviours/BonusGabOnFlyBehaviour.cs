@@ -96,10 +96,9 @@ public class BonusGabOnFlyBehaviour : StateMachineBehaviour
     {
         if (EatBehaviorParams.BonusRB == null)
             return;
-        var pos = EatBehaviorParams.BonusRB.velocity * Time.deltaTime * (moves - currentMove);
-        var targetPosition = new Vector2(0, EatBehaviorParams.BonusTR.position.y) + pos;
-        var scale = TongueMath.WorldYToTongueLocalScale(targetPosition.y);
-        EatBehaviorParams.TongueMaxScaleLocalPoints = scale;
+        var offset = EatBehaviorParams.BonusRB.velocity * Time.deltaTime * (moves - currentMove);
+        var targetPosition = new Vector2(0, EatBehaviorParams.BonusTR.position.y) + offset;
+        EatBehaviorParams.TongueMaxScaleLocalPoints = TongueMath.WorldYToTongueLocalScale(targetPosition.y);
         currentMove++;
     }
 

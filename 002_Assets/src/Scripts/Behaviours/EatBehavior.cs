@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class EatBehavior : StateMachineBehaviour
 {
-    Transform tongue1;
+    Transform tongue;
     Transform player;
     Vector2 tonguePosition;
     Vector2 tongueInitialPosition;
@@ -19,9 +19,9 @@ public class EatBehavior : StateMachineBehaviour
         EatBehaviorParams.IsItemBusy = true;
 
         player = GameObject.FindGameObjectWithTag("Player1").transform;
-        tongue1 = player.GetComponentsInChildren<Transform>()[2];
-        tongueInitialPosition = tongue1.localPosition;
-        tonguePosition = tongue1.localPosition;
+        tongue = player.GetComponentsInChildren<Transform>()[2];
+        tongueInitialPosition = tongue.localPosition;
+        tonguePosition = tongue.localPosition;
         IsFull = !animator.GetBool("BecomeFull");
         if (IsFull)
         {
@@ -85,7 +85,7 @@ public class EatBehavior : StateMachineBehaviour
             EatBehaviorParams.LastPosition = Camera.main
                 .ScreenToWorldPoint(new Vector3(player.position.x, newScaleLocal * (Screen.height / 1920f), 30)).y;
         }
-        tongue1.localScale = new Vector3(1, newScaleLocal, 1);
+        tongue.localScale = new Vector3(1, newScaleLocal, 1);
     }
 
     // OnStateExit is called when a transition ends and the state machine finishes evaluating this state
