@@ -30,10 +30,10 @@ public class PlayerActionImages : PlayerAction
     {
         if (Working) return;
         Working = true;
-        DrawMessageBox();
+        ShowImage();
     }
 
-    private void DrawMessageBox()
+    private void ShowImage()
     {
         if (!PlayerAction.TutorialUI.activeSelf)
         {
@@ -50,31 +50,29 @@ public class PlayerActionImages : PlayerAction
             }
         }
 
-        var all = PlayerAction.TutorialUI.GetComponentsInChildren<RectTransform>(true);
-        var allList = all.ToList();
-        var root = allList.First(c => c.gameObject.name == "Adittional");
+        var root = PlayerAction.TutorialUI.GetComponentsInChildren<RectTransform>(true).First(c => c.gameObject.name == "Adittional");
         var imagesList = root.GetComponentsInChildren<RectTransform>(true).ToList();
         // если имя не задано, то скрываем все картинки TutorialUI.Additional
         if (arrowName.IsNullOrEmpty())
         {
-            foreach (var gameObject in imagesList)
+            foreach (var image in imagesList)
             {
-                if (gameObject.parent != root)
+                if (image.parent != root)
                     continue;
-                gameObject.gameObject.SetActive(false);
+                image.gameObject.SetActive(false);
             }
         }
         // если имя задано, то показываем его (TutorialUI.Additional.ArrowName), задаём позицию и размер, остальные картинки не трогаем
         else
         {
-            foreach (var gameObject in imagesList)
+            foreach (var image in imagesList)
             {
-                if (gameObject.parent != root)
+                if (image.parent != root)
                     continue;
-                if (gameObject.name == arrowName)
+                if (image.name == arrowName)
                 {
-                    gameObject.gameObject.SetActive(true);
-                    RectTransform arrowImg = gameObject.gameObject.transform as RectTransform;
+                    image.gameObject.SetActive(true);
+                    RectTransform arrowImg = image;
                     arrowImg.anchoredPosition = new Vector2(positionX, positionY);
                     arrowImg.sizeDelta = new Vector2(imageWidth, imageHeigh);
                     break;

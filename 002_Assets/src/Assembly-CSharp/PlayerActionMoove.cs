@@ -15,7 +15,7 @@ public class PlayerActionMoove : PlayerAction
         if (Working) return;
         Working = true;
 
-        GlobalSettings.Player.Player1ActionMoove((short)offsetValue);
+        GlobalSettings.Player.Player1ActionMoove(offsetValue);
         Done = true;
     }
 }

@@ -18,13 +18,13 @@ public class PlayerActionSetScore : PlayerAction
     {
         if (Working) return;
         Working = true;
-        GlobalSettings.LevelManager.CurrentLevel.AdditionalGUIHandler = DrawMessageBox;
+        GlobalSettings.LevelManager.CurrentLevel.AdditionalGUIHandler = SetScoreBarFill;
     }
 
-    private void DrawMessageBox()
+    private void SetScoreBarFill()
     {
-        var po = GameObject.Find("CanvasNew/PointsBar/pbFill");
-        po.GetComponent<UnityEngine.UI.Image>().fillAmount = scorePercent / 100f;
+        var pointsBarFill = GameObject.Find("CanvasNew/PointsBar/pbFill");
+        pointsBarFill.GetComponent<UnityEngine.UI.Image>().fillAmount = scorePercent / 100f;
         Done = true;
     }
 }

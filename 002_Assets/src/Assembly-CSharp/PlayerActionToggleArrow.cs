@@ -21,10 +21,10 @@ public class PlayerActionToggleArrow : PlayerAction
     {
         if (Working) return;
         Working = true;
-        DrawMessageBox();
+        ShowArrow();
     }
 
-    private void DrawMessageBox()
+    private void ShowArrow()
     {
         if (!PlayerAction.TutorialUI.activeSelf)
         {
@@ -39,21 +39,19 @@ public class PlayerActionToggleArrow : PlayerAction
             }
         }
 
-        var all = PlayerAction.TutorialUI.GetComponentsInChildren<RectTransform>(true);
-        var allList = all.ToList();
-        var root = allList.First(c => c.gameObject.name == "Adittional");
+        var root = PlayerAction.TutorialUI.GetComponentsInChildren<RectTransform>(true).First(c => c.gameObject.name == "Adittional");
         var imagesList = root.GetComponentsInChildren<RectTransform>(true).ToList();
-        foreach (var gameObject in imagesList)
+        foreach (var image in imagesList)
         {
-            if (gameObject.parent != root)
+            if (image.parent != root)
                 continue;
-            if (gameObject.name == arrowName)
+            if (image.name == arrowName)
             {
-                gameObject.gameObject.SetActive(true);
+                image.gameObject.SetActive(true);
             }
             else
             {
-                gameObject.gameObject.SetActive(false);
+                image.gameObject.SetActive(false);
             }
         }
 

@@ -135,15 +135,15 @@ namespace GameField
             if (itemGenerationEnabled)
             {
                 lineTimersController.ResetLineTimers();
-                List<List<FieldItems>> ov = currentLevel.Settings.LineGenerationController.GenerateInitialLines(
-                    currentLevel.GameLines, 1, (byte) currentLevel.Settings.InitialLines);
+                List<List<FieldItems>> initialLineItemTypes = currentLevel.Settings.LineGenerationController.GenerateInitialLines(
+                    currentLevel.GameLines, 1, currentLevel.Settings.InitialLines);
                 for (int i = currentLevel.Settings.InitialLines - 1; i >= 0; i--)
                 {
                     for (int j = 0; j < currentLevel.GameLines; j++)
                     {
                         GenerateNewItemsPerLine(j, false,
                             (byte) (7 - (1 + i)),
-                            doNotCreateItems: true, ovverideItemType: ov[currentLevel.Settings.InitialLines - 1 - i][j]);
+                            doNotCreateItems: true, ovverideItemType: initialLineItemTypes[currentLevel.Settings.InitialLines - 1 - i][j]);
                     }
                 }
 
@@ -166,7 +166,7 @@ namespace GameField
 
             var kvp = qryLnq1.ToDictionary(k => k.Key, v => v.Value, new FieldItemsEnumComparer());
 
-            bool isAnyItemMather = false;
+            bool anyLineGenerated = false;
 
             for (int i = 0; i < currentLevel.GameLines; i++)
             {
@@ -231,10 +231,10 @@ namespace GameField
 
                 if (tutorialEnumerator != null)
                 {
-                    TutorialUIActive = TutorialUISkipButton.activeSelf;
+                    tutorialSkipButtonWasActive = TutorialUISkipButton.activeSelf;
                     TutorialUI.SetActive(false);
                     TutorialUIHeader.SetActive(false);
-                    if (TutorialUIActive && currentLevel.Settings.TutorialCanBeSkipped)
+                    if (tutorialSkipButtonWasActive && currentLevel.Settings.TutorialCanBeSkipped)
                     {
                         TutorialUISkipButton.SetActive(false);
                     }
@@ -267,14 +267,14 @@ namespace GameField
                                 }
                                 else
                                 {
-                                    bool dnf = ta.DoNotSkipFrame;
+                                    bool doNotSkipFrame = ta.DoNotSkipFrame;
                                     if (tutorialEnumerator.MoveNext() == false)
                                     {
                                         tutorialEnumerator = null;
                                         beginEndGame = true;
                                         gameEndReason = GameEndReason.UserWinGame;
                                     }
-                                    else if (dnf)
+                                    else if (doNotSkipFrame)
                                         continue;
                                 }
                             }
@@ -347,7 +347,7 @@ namespace GameField
             if (itemGenerationEnabled && initialLineGenerationDone && canGenerateNewItems && !EatBehaviorParams.IsItemBusy 
                 && dtmoveLine > 0.3f && dtLastExplosion > 0.7f && !beginEndGame)
             {
-                bool isAnyItemMather = false;
+                bool anyLineGenerated = false;
                 bool quick = FieldLogicUtils.CanGenerateNewItemsQuick(currentLevel);
                 if (FieldLogicUtils.CanGenerateNewItems(currentLevel))
                 {
@@ -363,7 +363,7 @@ namespace GameField
                                 {
                                     FieldItem field = currentLevel.GameGrid[i, j];
 
-                                    if ((field).IsItemStillProcessing())
+                                    if (field.IsItemStillProcessing())
                                     {
                                         someAreStillProcessing = true;
                                         break;
@@ -374,25 +374,23 @@ namespace GameField
 
                         if (someAreStillProcessing == false)
                         {
-                            List<FieldItems> FinalNewItemType = null;
+                            List<FieldItems> newLineItemTypes = null;
 
                             for (int i = 0; i < currentLevel.GameLines; i++)
                             {
-                                if (FinalNewItemType == null)
+                                if (newLineItemTypes == null)
                                 {
-                                    FinalNewItemType = GenerateNewSimple();
+                                    newLineItemTypes = GenerateNewSimple();
                                 }
 
-                                var t = GenerateNewItemsPerLine(i, false, null, false, FinalNewItemType[i]);
-
-                                if (t)
+                                if (GenerateNewItemsPerLine(i, false, null, false, newLineItemTypes[i]))
                                 {
-                                    isAnyItemMather = true;
+                                    anyLineGenerated = true;
                                     lineTimersController.ResetLineTimer(i);
                                 }
                             }
 
-                            if (isAnyItemMather)
+                            if (anyLineGenerated)
                             {
                                 IllItemsController.GenerateIllItem();
                                 lineTimersController.TimerSyncTest();
@@ -436,7 +434,7 @@ namespace GameField
             if (tutorialEnumerator != null)
             {
                 TutorialUI.SetActive(true);
-                if (TutorialUIActive && currentLevel.Settings.TutorialCanBeSkipped)
+                if (tutorialSkipButtonWasActive && currentLevel.Settings.TutorialCanBeSkipped)
                 {
                     TutorialUISkipButton.SetActive(true);
                 }
@@ -502,10 +500,10 @@ namespace GameField
 
         #region PlayerAndBonusHandling
 
-        private void SyncStackItemPositionWithPlayerPosition(byte b, byte b1)
+        private void SyncStackItemPositionWithPlayerPosition(byte oldRow, byte newRow)
         {
             if (!beginEndGame)
-                currentLevel.UpdatePositionForStackItem(b1);
+                currentLevel.UpdatePositionForStackItem(newRow);
         }
 
         private void OnPlayerGrab(GrabDirection direction, FieldItems? itemType)
@@ -609,45 +607,45 @@ namespace GameField
 
         private void ShowLevelNumberMessage()
         {
-            mfsGO = GlobalSettings.InstantiateNamedPrefab("MessageFS").GetComponent<MessageFS>();
+            levelNameMessage = GlobalSettings.InstantiateNamedPrefab("MessageFS").GetComponent<MessageFS>();
 
-            if (mfsGO == null)
+            if (levelNameMessage == null)
             {
                 return;
             }
             if (currentLevel.Settings.SkipLevelNameAnimation)
             {
-                mfsGO.Reset();
+                levelNameMessage.Reset();
             }
             else if (currentLevel.IsTutorial)
             {
                 if (!string.IsNullOrEmpty(GlobalSettings.LevelManager.CurrentLevelWrapper.LevelName))
                 {
-                    mfsGO.ShowMessage(GlobalSettings.LevelManager.CurrentLevelWrapper.LevelName);
+                    levelNameMessage.ShowMessage(GlobalSettings.LevelManager.CurrentLevelWrapper.LevelName);
                 }
                 else
                 {
-                    mfsGO.ShowMessage(Localisation.GetString(CommonStrings.LevelPrefix) + currentLevel.Settings.Number);
+                    levelNameMessage.ShowMessage(Localisation.GetString(CommonStrings.LevelPrefix) + currentLevel.Settings.Number);
                 }
             }
             else if (!string.IsNullOrEmpty(currentLevel.Settings.Name))
             {
-                mfsGO.ShowMessage(currentLevel.Settings.Name);
+                levelNameMessage.ShowMessage(currentLevel.Settings.Name);
             }
             else
-                mfsGO.ShowMessage(Localisation.GetString(CommonStrings.LevelPrefix) + currentLevel.Settings.Number);
+                levelNameMessage.ShowMessage(Localisation.GetString(CommonStrings.LevelPrefix) + currentLevel.Settings.Number);
         }
 
         private void ShowEndLevelMessage()
         {
-            MessageFS mfsGOw = GlobalSettings.InstantiateNamedPrefab("MessageFSRed").GetComponent<MessageFS>();
+            MessageFS outOfMovesMessage = GlobalSettings.InstantiateNamedPrefab("MessageFSRed").GetComponent<MessageFS>();
 
-            if (mfsGOw == null)
+            if (outOfMovesMessage == null)
             {
                 return;
             }
 
-            mfsGOw.ShowMessage(Localisation.GetString(CommonStrings.OutOfMoves));
+            outOfMovesMessage.ShowMessage(Localisation.GetString(CommonStrings.OutOfMoves));
         }
 
         private void CheckLevelEndConditions()
@@ -663,7 +661,7 @@ namespace GameField
 
             bool timeOutCondition = false;
             bool totalScoreCondition = false;
-            bool noFreeSpace = false;
+            bool fieldIsEmpty = false;
 
             GameLevel cl = currentLevel;
 
@@ -714,17 +712,17 @@ namespace GameField
             }
 
 
-            bool fieldForEmptiness;
+            bool itemsStillProcessing;
             bool canInteract;
 
-            noFreeSpace = PuzzleLevelEndCheckFieldForEmptiness(out fieldForEmptiness, out canInteract);
+            fieldIsEmpty = PuzzleLevelEndCheckFieldForEmptiness(out itemsStillProcessing, out canInteract);
 
-            if (noFreeSpace)
+            if (fieldIsEmpty)
             {
                 beginEndGame = true;
                 gameEndReason = GameEndReason.UserWinGame;
             }
-            else if (!fieldForEmptiness && !EatBehaviorParams.IsItemBusy)
+            else if (!itemsStillProcessing && !EatBehaviorParams.IsItemBusy)
             {
                 if (currentLevel.Settings.MaxMovesCount != null)
                 {
@@ -941,8 +939,7 @@ namespace GameField
                         continue;
                     }
 
-                    bool ann = (countItemForEatAnimation < 0);
-                    fieldItem.GOClass.MoveGameLoose(line, plrPos, 7 - j, ann);
+                    fieldItem.GOClass.MoveGameLoose(line, plrPos, 7 - j, countItemForEatAnimation < 0);
 
                     countItemForEatAnimation--;
                 }
@@ -1357,12 +1354,12 @@ namespace GameField
                 FieldItem item = currentLevel.GameGrid[newItemLine, i];
                 if (item != null)
                 {
-                    if ((item).IsItemStillProcessing())
+                    if (item.IsItemStillProcessing())
                     {
                         continue;
                     }
 
-                    (item).GOClass.Move((Vector3) FieldLogicUtils.GridCordToField(newItemLine, i - 1),
+                    item.GOClass.Move(FieldLogicUtils.GridCordToField(newItemLine, i - 1),
                         MoveReason.MoveLines, -1);
                     currentLevel.GameGrid[newItemLine, i - 1] = item;
                     currentLevel.GameGrid[newItemLine, i] = null;
@@ -1427,9 +1424,9 @@ namespace GameField
             }
 
             Coordinates? t = FieldLogicUtils.GetGridCoordinates(newItem);
-            newItem.GO.transform.localPosition = (Vector3)FieldLogicUtils.GridCordToField
+            newItem.GO.transform.localPosition = FieldLogicUtils.GridCordToField
                 (t = new Coordinates(t.Value.X, t.Value.Y + 1, t.Value.Z));
-            newItem.GOClass.Move((Vector3)FieldLogicUtils.GridCordToField(
+            newItem.GOClass.Move(FieldLogicUtils.GridCordToField(
                 FieldLogicUtils.GetGridCoordinates(newItem)), MoveReason.MoveLines, -1);
 
             return true;
@@ -1479,13 +1476,13 @@ namespace GameField
         private GameEndReason gameEndReason;
         private GameLevel currentLevel;
         private bool? excludeWallExplosionCheck;
-        private MessageFS mfsGO;
+        private MessageFS levelNameMessage;
         private bool? excludeDarkExplosionCheck;
         private FieldItems[] predefineItemsTypes;
         private bool oldUserInteractionEnabled;
         private bool itemGenerationEnabled;
         private bool tutorialSkippButtonPressed;
-        private bool TutorialUIActive;
+        private bool tutorialSkipButtonWasActive;
 		public Image StackImage;
         private IEnumerator<PlayerAction> tutorialEnumerator;
 

@@ -64,10 +64,10 @@ namespace GameCore
             foreach (string sect in subTutors)
             {
                 char c = sect[0];
-                bool HaveT = sect.Contains('\'');
+                bool hasQuotedText = sect.Contains('\'');
                 int start = -1;
                 int end = -1;
-                if (HaveT)
+                if (hasQuotedText)
                 {
                     start = sect.IndexOf('\'');
                     end = sect.LastIndexOf('\'');
@@ -75,7 +75,7 @@ namespace GameCore
 
                 int valueTime;
 
-                if (HaveT)
+                if (hasQuotedText)
                     valueTime = sect.Substring(1, start - 1) == String.Empty
                         ? 0
                         : int.Parse(sect.Substring(1, start - 1));
@@ -83,7 +83,7 @@ namespace GameCore
                     valueTime = int.Parse(sect.Substring(1, sect.Length - 1));
                 else
                     valueTime = 0;
-                string lastT = HaveT ? sect.Substring(start + 1, end - start - 1) : String.Empty;
+                string quotedText = hasQuotedText ? sect.Substring(start + 1, end - start - 1) : String.Empty;
 
                 switch (c)
                 {
@@ -97,18 +97,18 @@ namespace GameCore
                         result.Add(new PlayerActionFire(valueTime));
                         break;
                     case 'M':
-                        result.Add(new PlayerActionMessageBox(lastT, valueTime));
+                        result.Add(new PlayerActionMessageBox(quotedText, valueTime));
                         break;
                     case 'P':
                         result.Add(new PlayerActionPunishForHoldingIllItem(valueTime));
                         break;
                     case 'A':
-                        result.Add(new PlayerActionToggleArrow(lastT, valueTime));
+                        result.Add(new PlayerActionToggleArrow(quotedText, valueTime));
                         break;
                     case 'I': //      i[лечебн. раст.][счет][остаток раз][время]
-                        if (lastT.Contains(";"))
+                        if (quotedText.Contains(";"))
                         {
-                            var res = lastT.Split(';');
+                            var res = quotedText.Split(';');
                             if (res.Length == 5)
                                 result.Add(new PlayerActionImages(res[0], valueTime,
                                     float.Parse(res[1], CultureInfo.InvariantCulture),
@@ -120,9 +120,9 @@ namespace GameCore
                         break;
                     case 'S': // [левый столбец]
                         
-                        if (lastT.Contains(";"))
+                        if (quotedText.Contains(";"))
                         {
-                            var res = lastT.Split(';');
+                            var res = quotedText.Split(';');
                             if (res.Length == 2)
                                 result.Add(new PlayerActionSetBonusToFieldItem(
                                     int.Parse(res[0], CultureInfo.InvariantCulture),
@@ -130,7 +130,7 @@ namespace GameCore
                         }
                         break;
                     case 'B': // B[счет][время]
-                        result.Add(new PlayerActionSetScore(int.Parse(lastT), valueTime));
+                        result.Add(new PlayerActionSetScore(int.Parse(quotedText), valueTime));
                         break;
                     case 'E': // E[время]
                         result.Add(new PlayerActionEndTutorialMode(valueTime));
@@ -140,7 +140,7 @@ namespace GameCore
                         result.Add(new PlayerActionWait(valueTime));
                         break;
                     case 'Z': // Z[x;y] - заражение
-                        var ill = lastT.Split(';');
+                        var ill = quotedText.Split(';');
                         result.Add(new PlayerActionSetIllnessToFieldItem(int.Parse(ill[0]), int.Parse(ill[1]), valueTime));
                         break;
                     case 'V':
