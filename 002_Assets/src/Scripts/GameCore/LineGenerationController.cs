@@ -21,7 +21,7 @@ namespace GameCore
         private Dictionary<ItemType, List<TupleX<FieldItems, byte>>> ColoredVariants;
         private ItemType gen3LastItem;
         private int gen3BonusSpace;
-        private const int magic = 5;
+        private const int BonusSpacing = 5;
         private List<FieldItems> prevLine;
 
         /// <summary>
@@ -279,21 +279,19 @@ namespace GameCore
                         var bi = prevLine.IndexOf(FieldItems.BonusWall);
                         if (bi > -1 && res[bi] == FieldItems.ActionBonus)
                         {
-                            var hasBefore = res.All(c => c == FieldItems.XSmall);
-                            if (hasBefore)
+                            if (res.All(c => c == FieldItems.XSmall))
                             {
                                 res[bi] = FieldItems.BonusWall;
                             }
                             else
                             {
-                                var st = bi;
                                 var r = UnityEngine.Random.Range(0, lineSize);
-                                while (r == st || res[r] == FieldItems.ActionBonus)
+                                while (r == bi || res[r] == FieldItems.ActionBonus)
                                 {
                                     r = UnityEngine.Random.Range(0, lineSize);
                                 }
-                                var ii = res[st];
-                                res[st] = res[r];
+                                var ii = res[bi];
+                                res[bi] = res[r];
                                 res[r] = ii;
                             }
                         }
@@ -402,20 +400,20 @@ namespace GameCore
                                     }
                                     else
                                     {
-                                        ItemType nia;
+                                        ItemType newItem;
                                         do
                                         {
-                                            nia = bonusesadd < bonusLimit
+                                            newItem = bonusesadd < bonusLimit
                                                 ? GetRandomItemIncludeBonusInt()
                                                 : GetRandomItemExcludeBonusInt();
-                                        } while (nia == fr.Key);
-                                        ZDebug.IF(true, () => { str += nia.ToString().Substring(0, 1) + ","; }, null);
-                                        if (nia == ItemType.BonusAnyColor || nia == ItemType.BonusExplosive ||
-                                            nia == ItemType.BonusWall)
+                                        } while (newItem == fr.Key);
+                                        ZDebug.IF(true, () => { str += newItem.ToString().Substring(0, 1) + ","; }, null);
+                                        if (newItem == ItemType.BonusAnyColor || newItem == ItemType.BonusExplosive ||
+                                            newItem == ItemType.BonusWall)
                                         {
                                             bonusesadd++;
                                         }
-                                        result.Add(ConvertItemTypeToFieldItems(nia));
+                                        result.Add(ConvertItemTypeToFieldItems(newItem));
                                     }
 
                                     i++;
@@ -502,11 +500,11 @@ namespace GameCore
                     minItems = 12; break;
             }
             if (allItems < minItems)
-                return new TupleX<bool, Dictionary<LineGenerationController.ItemType, float>, int>(
+                return new TupleX<bool, Dictionary<ItemType, float>, int>(
                     true,
                     null,
                     0);
-            return new TupleX<bool, Dictionary<LineGenerationController.ItemType, float>, int>(
+            return new TupleX<bool, Dictionary<ItemType, float>, int>(
                    false,
                 amount,
                 allItems);
@@ -527,11 +525,11 @@ namespace GameCore
             return prevLine;
         }
 
-        private List<FieldItems> GenerateLine3(byte lineSize, byte bonusLimit1)
+        private List<FieldItems> GenerateLine3(byte lineSize, byte bonusLimit)
         {
-            if (bonusLimit1 == 0)
+            if (bonusLimit == 0)
             {
-                gen3BonusSpace = magic;
+                gen3BonusSpace = BonusSpacing;
             }
             var tempResult = new List<FieldItems>(lineSize);
             var result = new List<ItemType>(lineSize);
@@ -552,7 +550,7 @@ namespace GameCore
                 } while (item == gen3LastItem);
                 if (IsItemBonus(item))
                 {
-                    gen3BonusSpace = magic;
+                    gen3BonusSpace = BonusSpacing;
                     bonusPos = i;
                 }
                 else
@@ -563,40 +561,40 @@ namespace GameCore
                 result.Add(item);
             }
 
-            var randimBonus = -1;
+            var prevWallIndex = -1;
             if (prevLine != null)
             {
-               randimBonus = prevLine.IndexOf(FieldItems.BonusWall);
+               prevWallIndex = prevLine.IndexOf(FieldItems.BonusWall);
             }
-            bool bw = randimBonus > -1;
-            var fRead = UnityEngine.Random.Range(0, lineSize);
-            while (fRead == bonusPos)
+            bool bw = prevWallIndex > -1;
+            var firstIndex = UnityEngine.Random.Range(0, lineSize);
+            while (firstIndex == bonusPos)
             {
-                fRead = UnityEngine.Random.Range(0, lineSize);
+                firstIndex = UnityEngine.Random.Range(0, lineSize);
             }
-            var sRead = UnityEngine.Random.Range(0, lineSize);
-            while (sRead == fRead || sRead == bonusPos)
+            var secondIndex = UnityEngine.Random.Range(0, lineSize);
+            while (secondIndex == firstIndex || secondIndex == bonusPos)
             {
-                sRead = UnityEngine.Random.Range(0, lineSize);
+                secondIndex = UnityEngine.Random.Range(0, lineSize);
             }
             
-            var temp = result[fRead];
-            result[fRead] = result[sRead];
-            result[sRead] = temp;
+            var temp = result[firstIndex];
+            result[firstIndex] = result[secondIndex];
+            result[secondIndex] = temp;
 
             try
             {
-                if (bw && result[randimBonus] == ItemType.Small)
+                if (bw && result[prevWallIndex] == ItemType.Small)
                 {
-                    fRead = randimBonus;
-                    while (sRead == fRead || sRead == bonusPos ||
-                        result[sRead] == ItemType.Small)
+                    firstIndex = prevWallIndex;
+                    while (secondIndex == firstIndex || secondIndex == bonusPos ||
+                        result[secondIndex] == ItemType.Small)
                     {
-                        sRead = UnityEngine.Random.Range(0, lineSize);
+                        secondIndex = UnityEngine.Random.Range(0, lineSize);
                     }
-                    temp = result[fRead];
-                    result[fRead] = result[sRead];
-                    result[sRead] = temp;
+                    temp = result[firstIndex];
+                    result[firstIndex] = result[secondIndex];
+                    result[secondIndex] = temp;
                 }
 
             }
@@ -616,7 +614,7 @@ namespace GameCore
         {
             if (bonusLimit == 0)
             {
-                gen3BonusSpace = magic;
+                gen3BonusSpace = BonusSpacing;
             }
             var result = new List<FieldItems>(lineSize);
 
@@ -637,7 +635,7 @@ namespace GameCore
                 
                 if (IsItemBonus(item))
                 {
-                    gen3BonusSpace = magic;
+                    gen3BonusSpace = BonusSpacing;
                     bonusItem = ConvertItemTypeToFieldItems(item);
                     bonusPos = i;
                 }
@@ -720,17 +718,17 @@ namespace GameCore
                 BonusWallFrequency + BonusAnyColorFrequency + BonusExplosiveFrequency;
             var totalWitoutBonus = SmallItemsFrequency + MiddleItemsFrequency + LargeItemsFrequency;
             ColoredVariants = new Dictionary<ItemType, List<TupleX<FieldItems, byte>>>(2);
-            var first = new List<TupleX<ItemType, float>>(7);
-            var second = new List<TupleX<ItemType, float>>(3);
+            var withBonus = new List<TupleX<ItemType, float>>(7);
+            var withoutBonus = new List<TupleX<ItemType, float>>(3);
             if (SmallItemsFrequency > 0)
             {
-                first.Add(new TupleX<ItemType, float>(ItemType.Small, (float)SmallItemsFrequency / (float)total));
-                second.Add(new TupleX<ItemType, float>(ItemType.Small, (float)SmallItemsFrequency / (float)totalWitoutBonus));
+                withBonus.Add(new TupleX<ItemType, float>(ItemType.Small, (float)SmallItemsFrequency / (float)total));
+                withoutBonus.Add(new TupleX<ItemType, float>(ItemType.Small, (float)SmallItemsFrequency / (float)totalWitoutBonus));
             }
             if (MiddleItemsFrequency > 0)
             {
-                first.Add(new TupleX<ItemType, float>(ItemType.Middle, (float)MiddleItemsFrequency / (float)total));
-                second.Add(new TupleX<ItemType, float>(ItemType.Middle, (float)MiddleItemsFrequency / (float)totalWitoutBonus));
+                withBonus.Add(new TupleX<ItemType, float>(ItemType.Middle, (float)MiddleItemsFrequency / (float)total));
+                withoutBonus.Add(new TupleX<ItemType, float>(ItemType.Middle, (float)MiddleItemsFrequency / (float)totalWitoutBonus));
                 var cols = new List<TupleX<FieldItems, byte>>(2);
                 cols.Add(new TupleX<FieldItems, byte>(FieldItems.SmallRed, (byte)(100 - MiddleItemsColorVariationPercent)));
                 cols.Add(new TupleX<FieldItems, byte>(FieldItems.SmallGreen, MiddleItemsColorVariationPercent));
@@ -738,8 +736,8 @@ namespace GameCore
             }
             if (LargeItemsFrequency > 0)
             {
-                first.Add(new TupleX<ItemType, float>(ItemType.Large, (float)LargeItemsFrequency / (float)total));
-                second.Add(new TupleX<ItemType, float>(ItemType.Large, (float)LargeItemsFrequency / (float)totalWitoutBonus));
+                withBonus.Add(new TupleX<ItemType, float>(ItemType.Large, (float)LargeItemsFrequency / (float)total));
+                withoutBonus.Add(new TupleX<ItemType, float>(ItemType.Large, (float)LargeItemsFrequency / (float)totalWitoutBonus));
                 var cols = new List<TupleX<FieldItems, byte>>(2);
                 cols.Add(new TupleX<FieldItems, byte>(FieldItems.StandartPurpure, (byte)(100 - LargeItemsColorVariationPercent)));
                 cols.Add(new TupleX<FieldItems, byte>(FieldItems.StandartViolet, LargeItemsColorVariationPercent));
@@ -747,20 +745,20 @@ namespace GameCore
             }
             if (BonusWallFrequency > 0)
             {
-                first.Add(new TupleX<ItemType, float>(ItemType.BonusWall, (float)BonusWallFrequency / 2f / (float)total));
+                withBonus.Add(new TupleX<ItemType, float>(ItemType.BonusWall, (float)BonusWallFrequency / 2f / (float)total));
             }
             if (BonusExplosiveFrequency > 0)
             {
-                first.Add(new TupleX<ItemType, float>(ItemType.BonusExplosive, (float)BonusExplosiveFrequency / 2f / (float)total));
+                withBonus.Add(new TupleX<ItemType, float>(ItemType.BonusExplosive, (float)BonusExplosiveFrequency / 2f / (float)total));
             }
             if (BonusAnyColorFrequency > 0)
             {
-                first.Add(new TupleX<ItemType, float>(ItemType.BonusAnyColor, (float)BonusAnyColorFrequency / 2f / (float)total));
+                withBonus.Add(new TupleX<ItemType, float>(ItemType.BonusAnyColor, (float)BonusAnyColorFrequency / 2f / (float)total));
             }
 
 
-            listOrderedWithBonus = first.OrderBy(c => c.Second).ToList();
-            listOrderedWithoutBonus = second.OrderBy(c => c.Second).ToList();
+            listOrderedWithBonus = withBonus.OrderBy(c => c.Second).ToList();
+            listOrderedWithoutBonus = withoutBonus.OrderBy(c => c.Second).ToList();
         }
     }
 }

@@ -8,7 +8,7 @@ namespace GameCore
     {
         static LineGenerationPatterns()
         {
-            rCacheLineGenerationPatterns = new Dictionary<int, List<LineGenerationPattern>>(10);
+            patternsCache = new Dictionary<int, List<LineGenerationPattern>>(10);
             Patterns = new List<LineGenerationPattern>(38);
             Patterns.Add(new LineGenerationPattern(3, 3, 10, new byte[3] { 3, 0, 0 }));
             Patterns.Add(new LineGenerationPattern(3, 3, 45, new byte[3] { 2, 1, 0 }));
@@ -65,13 +65,13 @@ namespace GameCore
             int mwidth = (width > 6 ? 6 : width);
             List<LineGenerationPattern> result;
             int cachekey = mwidth * 100 + variation;
-            if (!rCacheLineGenerationPatterns.TryGetValue(cachekey, out result))
+            if (!patternsCache.TryGetValue(cachekey, out result))
             {
                 result =
                     Patterns.Where(pattern => (pattern.MinLines == mwidth && pattern.TypeVariation == variation))
                         .OrderBy(c => c.Chance)
                         .ToList();
-                rCacheLineGenerationPatterns[cachekey] = result;
+                patternsCache[cachekey] = result;
             }
 
             double num = rnd.Next(1, 100);
@@ -87,7 +87,7 @@ namespace GameCore
             return result[result.Count - 1];
         }
 
-        private static Dictionary<int, List<LineGenerationPattern>> rCacheLineGenerationPatterns;
+        private static Dictionary<int, List<LineGenerationPattern>> patternsCache;
         private static readonly Random rnd = new Random();
     }
 }

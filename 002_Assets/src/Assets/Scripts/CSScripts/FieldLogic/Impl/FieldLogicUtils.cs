@@ -464,16 +464,13 @@ namespace GameField
                 monster.ReadyToConsumeFood = true;
                 food.GOClass.Move(GridCordToField(monsterCoordinates), MoveReason.Consume, monsterCoordinates.Value.Y);
 
-                FieldItem monsterr = monster;
-                FieldItem foodd = food;
-                ConsumeInitiator initiatorr = initiator;
                 byte rown = (byte)monsterCoordinates.Value.X;
                 FieldItemMB.FutureConsumeCounter += 1;
                 food.GOClass.MoovmentEnd = () =>
                 {
-                    monsterr.ReadyToConsumeFood = false;
+                    monster.ReadyToConsumeFood = false;
                     GlobalSettings.LevelManager.CurrentLevel.ClearLineBusy(rown);
-                    RealConsume(monsterr, foodd, initiatorr);
+                    RealConsume(monster, food, initiator);
                 };
             }
         }
@@ -630,11 +627,11 @@ namespace GameField
                     {
                         monster.GOClass.TryEatLastFood();
 
-                        int cn = GetAndIncrementChainNumber();
+                        int chainNum = GetAndIncrementChainNumber();
                         int row = coords.Value.Y;
                         int pos = coords.Value.X;
                         int chainLength = 0;
-                        monster.ChainNumber = cn;
+                        monster.ChainNumber = chainNum;
                         monster.DelayBeforeExplosion = monster.GOClass.HasFullAnimation ? 3 : 1;
                         monster.FoodLevel = 0;
                         Action<FieldItem, int> eatRecursiveItem = (fi, cnt) =>
@@ -650,7 +647,7 @@ namespace GameField
                                         fi.IgnoreChain = false;
                                     }
 
-                                    fi.ChainNumber = cn;
+                                    fi.ChainNumber = chainNum;
                                 }
                             };
 
@@ -784,8 +781,8 @@ namespace GameField
 
             if (PreMooveTest(currentLevel))
             {
-                MooveTest1(currentLevel);
-                MooveTest2(currentLevel);
+                MoveItemsToLineEnd(currentLevel);
+                MoveItemsIntoGaps(currentLevel);
             }
         }
 
@@ -816,7 +813,7 @@ namespace GameField
             return true;
         }
 
-        private static void MooveTest1([NotNull] GameLevel currentLevel)
+        private static void MoveItemsToLineEnd([NotNull] GameLevel currentLevel)
         {
             // Step #1
             for (int x = 0; x < currentLevel.GameLines; x++)
@@ -849,10 +846,10 @@ namespace GameField
                     {
                         if (currentLevel.GameGrid[x, y] != null)
                         {
-                            FieldItem ftm = currentLevel.GameGrid[x, y];
+                            FieldItem fi = currentLevel.GameGrid[x, y];
 
-                            ftm.GOClass.Move(GridCordToField(x, y + emptyItems), MoveReason.FillEmpty, -1);
-                            currentLevel.GameGrid[x, y + emptyItems] = ftm;
+                            fi.GOClass.Move(GridCordToField(x, y + emptyItems), MoveReason.FillEmpty, -1);
+                            currentLevel.GameGrid[x, y + emptyItems] = fi;
                             currentLevel.ClearGridItem(x, y);
                         }
                         else
@@ -864,7 +861,7 @@ namespace GameField
             }
         }
 
-        private static void MooveTest2([NotNull] GameLevel currentLevel)
+        private static void MoveItemsIntoGaps([NotNull] GameLevel currentLevel)
         {
             for (int x = 0; x < currentLevel.GameLines; x++)
             {
@@ -1048,7 +1045,7 @@ namespace GameField
 
             for (int l = 0; l < currentLevel.GameLines; l++)
             {
-                if (currentLevel.GameGrid[l, 7 - currentLevel.Settings.InitialLines - 1] != null)
+                if (currentLevel.GameGrid[l, GameGridMaxHeight - currentLevel.Settings.InitialLines - 1] != null)
                 {
                     return false; // Нельзя делать новых монстров если монстры выше, чем начальное заполнение
                 }
@@ -1066,8 +1063,8 @@ namespace GameField
                 }
             }
 
-            int ticketsLimitil = 12;
-            if (filedFilling < ticketsLimitil)
+            int fieldFillingLimit = 12;
+            if (filedFilling < fieldFillingLimit)
             {
                 return true;
             }
@@ -1100,16 +1097,16 @@ namespace GameField
                 top &= (currentLevel.GameGrid[i, GameGridMaxHeight - 3] == null);
             }
 
-            int gt = 0;
+            int tickets = 0;
             if (top)
             {
-                gt = 2;
+                tickets = 2;
                 if (mid)
                 {
-                    gt++;
+                    tickets++;
                     if (lowest)
                     {
-                        gt++;
+                        tickets++;
                     }
                 }
             }
@@ -1135,7 +1132,7 @@ namespace GameField
             int maxQuickTriple = 6;
             if (filedFilling <= maxQuickTriple && top)
             {
-                canGenerateNewItemsQuick3Ticket = gt;
+                canGenerateNewItemsQuick3Ticket = tickets;
                 return true;
             }
 
@@ -1185,13 +1182,13 @@ namespace GameField
                 return null;
             }
 
-            int hasH = startItem.GetGridCoordinatesHash();
-            if (ChainStack.ContainsKey(hasH))
+            int hash = startItem.GetGridCoordinatesHash();
+            if (ChainStack.ContainsKey(hash))
             {
                 return null;
             }
 
-            ChainStack[hasH] = startItem;
+            ChainStack[hash] = startItem;
 
             if (wave == WaveType.ExplosionOnly)
             {
@@ -1223,7 +1220,7 @@ namespace GameField
 
                 if (CanWeGoDeeper(coords, startItem.ItemType, direction, chainNum, out FieldItem ditem))
                 {
-                    ChainStack[hasH] = startItem;
+                    ChainStack[hash] = startItem;
                     validarrayChain[depthIterator++] = MarkAllChainRec(
                         ditem,
                         chainNum,
@@ -1236,7 +1233,7 @@ namespace GameField
                     int hd = ditem.GetGridCoordinatesHash();
                     if (ChainStack.ContainsKey(hd))
                     {
-                        ChainStack[ditem.GetGridCoordinatesHash()] = null;
+                        ChainStack[hd] = null;
                     }
                 }
             }
