@@ -119,7 +119,7 @@ public class LevelRulesTests : IDisposable
         t.ResetLineTimer(1);
         Assert.True(t.IsTimeForLine(0) && !t.IsTimeForLine(1) && !t.IsTimeForAllLines());
         t.TimersOneTick(1f);
-        t.TimerSyncTest();
+        t.SyncLineTimers();
         Assert.False(t.IsTimeForLine(0) || t.IsTimeForLine(2));
         t.TimersOneTick(1f);
         Assert.True(t.IsTimeForAllLines());

@@ -116,9 +116,7 @@ namespace GameField
             
             if (potentialBonusHolder.Count > 0)
             {
-                FieldItem fieldItem = null;
-                fieldItem = potentialBonusHolder [UnityEngine.Random.Range(0, potentialBonusHolder.Count)];
-                PutBonusIntoFieldItem(fieldItem);
+                PutBonusIntoFieldItem(potentialBonusHolder [UnityEngine.Random.Range(0, potentialBonusHolder.Count)]);
             }
             else
             {

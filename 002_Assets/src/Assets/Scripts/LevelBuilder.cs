@@ -393,7 +393,7 @@ namespace GameField
                             if (anyLineGenerated)
                             {
                                 IllItemsController.GenerateIllItem();
-                                lineTimersController.TimerSyncTest();
+                                lineTimersController.SyncLineTimers();
                                 dtmoveLine = 0;
                                 SoundManager.PlaySound(Sounds.MoveLine);
 
@@ -765,7 +765,7 @@ namespace GameField
 
                                 itemsReadyToBeDestroed = field.ChainExplode || field.ReadyToExplode ||
                                                          field.ReadyToConsume || field.ReadyToConsumeFood
-                                                         || field.GOClass.IsMooving || field.delayBeforeExplosion > 0;
+                                                         || field.GOClass.IsMooving || field.DelayBeforeExplosion > 0;
 
                                 anyItemFound = true;
 

@@ -14,8 +14,6 @@ namespace GameField
         private BonusType containsDroppableBonus;
         private bool illItem;
 
-        public int delayBeforeExplosion;
-
         protected FieldItem(Transform parent, FieldItems itemType, byte size, BonusType itemBonusType = BonusType.NotBonus)
         {
             ItemType = itemType;
@@ -74,11 +72,7 @@ namespace GameField
 
         public int ChainNumber { get; set; }
 
-        public int DelayBeforeExplosion
-        {
-            get { return delayBeforeExplosion; }
-            set { delayBeforeExplosion = value; }
-        }
+        public int DelayBeforeExplosion { get; set; }
 
         public bool ReadyToConsume { get; set; }
 

@@ -64,7 +64,7 @@ namespace GameField
         private bool specialCase;
         private bool moovmentEndCalled;
         private bool enableFullAnimation;
-        private bool onMoove1;
+        private bool isMooving;
         public bool BeginDestroy;
         private Coroutine animCrtHandler;
         public Action MoovmentEnd;
@@ -299,7 +299,7 @@ namespace GameField
                 {
                     MoovmentEnd();
                 }
-                ResetSpecialCase1();
+                ResetSpecialCase();
                 StartCoroutine(ReturnToIdleStateSpecial());
             };
             EatBehaviorParams.FieldItemMBQueue.Enqueue(finAct);
@@ -394,7 +394,7 @@ namespace GameField
 
         public bool IsMooving
         {
-            get { return onMoove1; }
+            get { return isMooving; }
         }
 
         public MoveReason MoveReason
@@ -507,7 +507,7 @@ namespace GameField
 
             if (specialCase)
             {
-                ResetSpecialCase1();
+                ResetSpecialCase();
                 StartCoroutine(ReturnToIdleStateSpecial());
             }
             else
@@ -536,7 +536,7 @@ namespace GameField
             State = ItemVisualState.Ungrab;
         }
 
-        private void ResetSpecialCase1()
+        private void ResetSpecialCase()
         {
             specialCase = false;
             tryDrawGrabTextureCalled = false;
@@ -741,7 +741,7 @@ namespace GameField
 
         private void setOnMove(bool val, MoveReason reason)
         {
-            onMoove1 = val;
+            isMooving = val;
             moveReason = reason;
         }
     }

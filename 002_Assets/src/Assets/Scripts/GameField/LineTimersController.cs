@@ -46,7 +46,7 @@ namespace GameField
         }
 
         // After a drop the lines go on together: all wait as long as the latest one
-        public void TimerSyncTest()
+        public void SyncLineTimers()
         {
             float min = timers.Min();
             for (int i = 0; i < timers.Length; i++)

@@ -10,8 +10,8 @@ namespace GameField
     {
         public SpriteRenderer[] RowHighlights;
 
-        private byte gl;
-        private Coroutine rh;
+        private byte gameLines;
+        private Coroutine rowHighlightRoutine;
         private Color cFull = new Color(1f, 1f, 1f, 1f);
         private Color cEmpty = new Color(1f, 1f, 1f, 0f);
         private int needToShow = -1;
@@ -19,9 +19,9 @@ namespace GameField
         [UsedImplicitly]
         private void Start()
         {
-            this.gl = GlobalSettings.LevelManager.CurrentLevel.GameLines;
+            this.gameLines = GlobalSettings.LevelManager.CurrentLevel.GameLines;
 
-            switch (gl)
+            switch (gameLines)
             {
                 case 6:
                     break;
@@ -63,7 +63,7 @@ namespace GameField
         private void Player_OnPlayerMoveStart(int initialRow)
         {
             this.needToShow = -1;
-            rh = StartCoroutine(RowHighlight(RowHighlights[ConvertRow(initialRow)], initialRow));
+            rowHighlightRoutine = StartCoroutine(RowHighlight(RowHighlights[ConvertRow(initialRow)], initialRow));
         }
 
         private IEnumerator RowHighlight(SpriteRenderer sr, int currentRow)
@@ -92,7 +92,7 @@ namespace GameField
 
         private int ConvertRow(int playerRow)
         {
-            switch (gl)
+            switch (gameLines)
             {
                 case 6:
                 case 5:

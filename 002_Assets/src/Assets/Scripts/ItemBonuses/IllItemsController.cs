@@ -15,9 +15,9 @@ public class IllItemsController : MonoBehaviour {
 
 	WeakReference bonusItemHolder;
 	private float dt;
-	private float dtx;
-	private float dtp;
-	private const float dt0 = 0.1f;
+	private float spreadTimer;
+	private float illHoldTimer;
+	private const float SpreadInterval = 0.1f;
 
 	/// <summary>
 	/// Зараза дозволена на поточному рівні?
@@ -48,13 +48,13 @@ public class IllItemsController : MonoBehaviour {
 		//якщо не маємо бонуси, виходимо
 		if (!currentLevelSettings.BonusGenerationEnabled || !illItemsAllowed || GlobalSettings.IsGameOnPause) return;
 		dt += Time.deltaTime;
-		dtx += Time.deltaTime;
+		spreadTimer += Time.deltaTime;
 		
 		//поширення зарази (раз на 0.1с)
-		if (dtx > dt0)
+		if (spreadTimer > SpreadInterval)
 		{
 			IllSpread();
-			dtx = 0;
+			spreadTimer = 0;
 		}
 		
 		//якщо примарний оббєкт є порожній, відлічується час коли він порожній
@@ -62,17 +62,17 @@ public class IllItemsController : MonoBehaviour {
 		//якщо не порожнє час скидається
 		if (currentLevel.StackItem !=null && currentLevel.StackItem.IllItem && !currentLevel.StackItem.IsItemStillProcessing())
 		{
-			dtp += Time.deltaTime;
-			if (dtp > 1.5f)
+			illHoldTimer += Time.deltaTime;
+			if (illHoldTimer > 1.5f)
 			{
 				currentLevel.Score.AddBadScore();
-				dtp = 0;
+				illHoldTimer = 0;
 			}
 			
 		}
 		else
 		{
-			dtp = 0;
+			illHoldTimer = 0;
 		}
 		
 	}
@@ -99,7 +99,7 @@ public class IllItemsController : MonoBehaviour {
 			fieldItems.Add(level.GameGrid[i, li]);
 		}
 
-		int ic = 0;
+		int infectedCount = 0;
 		//шанс прибуття
 		float illItemChance = level.Settings.IllItemChance;
 		
@@ -110,7 +110,7 @@ public class IllItemsController : MonoBehaviour {
 		foreach (var item in fieldItems)
 		{
 			//не більше 2 бонусів одночасно 
-			if (ic >= 2) return;
+			if (infectedCount >= 2) return;
 
 			int chance = Random.Range(1, 101);
 			if (illItemChance >= chance)
@@ -121,7 +121,7 @@ public class IllItemsController : MonoBehaviour {
 					(int)level.Settings.IllItemSpreadDelayMin,
 					(int)level.Settings.IllItemSpreadDelayMax
 					);
-				ic++;
+				infectedCount++;
 			}
 		}
 	}

@@ -1148,7 +1148,7 @@ namespace GameField
             monster.FirstInChainExplosion = true;
             if (monster.ItemType == FieldItems.ExplosiveDark)
             {
-                monster.delayBeforeExplosion = 3;
+                monster.DelayBeforeExplosion = 3;
             }
 
             GlobalSettings.LevelManager.CurrentLevel.Score.RegisterChain(
