@@ -27,7 +27,7 @@ static class Field
         public GameLevelWrapper CurrentLevelWrapper => null;
         public void PlayGameFromSpecifiedLevel(int lvlNumber, GameMode mode) { }
         public void EndLevel() { }
-        public void EndGame(GameEndReason lgr, int score = 0) { }
+        public void EndGame(GameEndReason reason, int score = 0) { }
         public void Restart() { }
         public void RestartDone() { }
     }

@@ -53,12 +53,12 @@ public class LevelListController : MonoBehaviour {
 		empty = lrt.GetChild(0);
 
 		//prepare and Fill levels list
-		PrepareAndFillLevelList2(lrt);
+		PrepareAndFillLevelList(lrt);
 
 		StartCoroutine(EnableViewPort());
 	}
 
-    private void PrepareAndFillLevelList2(Transform lrt)
+    private void PrepareAndFillLevelList(Transform lrt)
     {
         ILevelsDataProvider data = new GameLevelsData();
 		var statuses = data.GetLevelAvailabilityStatuses(GlobalSettings.LastSelectedGameMode);
@@ -94,16 +94,16 @@ public class LevelListController : MonoBehaviour {
 			switch (status.Availability)
 			{
 				case LevelAvailability.Avail:
-					var la = GetListItemTemplate();
-					la.transform.GetChild(indImgLvlDone).gameObject.SetActive(false);
-					la.transform.GetChild(indImgLock).gameObject.SetActive(false);
-					la.transform.GetChild(indTxt).gameObject.GetComponent<Text>().text = lvlName;
-					la.transform.GetChild(indButton).gameObject.GetComponent<Button>().onClick.AddListener(
+					var availableItem = GetListItemTemplate();
+					availableItem.transform.GetChild(indImgLvlDone).gameObject.SetActive(false);
+					availableItem.transform.GetChild(indImgLock).gameObject.SetActive(false);
+					availableItem.transform.GetChild(indTxt).gameObject.GetComponent<Text>().text = lvlName;
+					availableItem.transform.GetChild(indButton).gameObject.GetComponent<Button>().onClick.AddListener(
 						() => PrepareDataAndLoadLevel(lvlnum, GlobalSettings.LastSelectedGameMode));
 
 					if (GlobalSettings.LastSelectedGameMode == GameMode.Puzzle)
 					{
-						Transform sp = la.transform.FindChild("StarPuzzlePanel");
+						Transform sp = availableItem.transform.FindChild("StarPuzzlePanel");
 						stars[0] = sp.GetChild(0).GetComponent<Image>();
 						stars[1] = sp.GetChild(1).GetComponent<Image>();
 						stars[2] = sp.GetChild(2).GetComponent<Image>();
@@ -117,24 +117,24 @@ public class LevelListController : MonoBehaviour {
 						stars[2].sprite = StarEmpty;
 					}
 
-					la.transform.SetParent(lrt, false);
+					availableItem.transform.SetParent(lrt, false);
 					break;
 				case LevelAvailability.Passed:
-					var mw = GetListItemTemplate();
+					var passedItem = GetListItemTemplate();
 					if (GlobalSettings.LastSelectedGameMode == GameMode.Tutorial)
 					{
-						mw.transform.GetChild(indImgLvlDone).GetComponent<Image>().sprite = Tutorials[lvlnum - 1].Icon;
+						passedItem.transform.GetChild(indImgLvlDone).GetComponent<Image>().sprite = Tutorials[lvlnum - 1].Icon;
 					}
-					mw.transform.GetChild(indImgLock).gameObject.SetActive(false);
-					mw.transform.GetChild(indTxt).gameObject.GetComponent<Text>().text = lvlName;
-					mw.transform.SetParent(lrt, false);
+					passedItem.transform.GetChild(indImgLock).gameObject.SetActive(false);
+					passedItem.transform.GetChild(indTxt).gameObject.GetComponent<Text>().text = lvlName;
+					passedItem.transform.SetParent(lrt, false);
 
-					mw.transform.GetChild(indButton).gameObject.GetComponent<Button>().onClick.AddListener(
+					passedItem.transform.GetChild(indButton).gameObject.GetComponent<Button>().onClick.AddListener(
 						() => PrepareDataAndLoadLevel(lvlnum, GlobalSettings.LastSelectedGameMode));
 
 					if (GlobalSettings.LastSelectedGameMode == GameMode.Puzzle)
 					{
-						Transform sp = mw.transform.FindChild("StarPuzzlePanel");
+						Transform sp = passedItem.transform.FindChild("StarPuzzlePanel");
 						stars[0] = sp.GetChild(0).GetComponent<Image>();
 						stars[1] = sp.GetChild(1).GetComponent<Image>();
 						stars[2] = sp.GetChild(2).GetComponent<Image>();
@@ -173,20 +173,20 @@ public class LevelListController : MonoBehaviour {
 					lastAvailLvl++;
 					break;
 				case LevelAvailability.Locked:
-					var la1 = GetListItemTemplate();
-					la1.transform.GetChild(indImgLvlDone).gameObject.SetActive(false);
-					la1.transform.GetChild(indTxt).gameObject.GetComponent<Text>().text = lvlName;
-					la1.transform.SetParent(lrt, false);
+					var lockedItem = GetListItemTemplate();
+					lockedItem.transform.GetChild(indImgLvlDone).gameObject.SetActive(false);
+					lockedItem.transform.GetChild(indTxt).gameObject.GetComponent<Text>().text = lvlName;
+					lockedItem.transform.SetParent(lrt, false);
 
 					break;
 				case LevelAvailability.NotAvailInFree:
-					var mw2 = GetListItemTemplate();
-					mw2.transform.GetChild(indImgLvlDone).gameObject.SetActive(false);
-					mw2.transform.GetChild(indImgLock).gameObject.SetActive(false);
-					mw2.transform.GetChild(indTxt).gameObject.GetComponent<Text>().text = Localisation.GetString(CommonStrings.Unlock);
-					mw2.transform.SetParent(lrt, false);
+					var unlockItem = GetListItemTemplate();
+					unlockItem.transform.GetChild(indImgLvlDone).gameObject.SetActive(false);
+					unlockItem.transform.GetChild(indImgLock).gameObject.SetActive(false);
+					unlockItem.transform.GetChild(indTxt).gameObject.GetComponent<Text>().text = Localisation.GetString(CommonStrings.Unlock);
+					unlockItem.transform.SetParent(lrt, false);
 
-					mw2.transform.GetChild(indButton).gameObject.GetComponent<Button>().onClick.AddListener(() =>
+					unlockItem.transform.GetChild(indButton).gameObject.GetComponent<Button>().onClick.AddListener(() =>
 					{
 						ServerLogic.InformServer(ServerLogMethod.UseBuyButton, "LevelList", lvlName);
 						Application.OpenURL("market://details?id=com.obritor.creaturesandjewels");
@@ -234,9 +234,9 @@ public class LevelListController : MonoBehaviour {
 		{
 			case GameMode.Adventure:
 			case GameMode.Puzzle:
-				return (GameObject)Instantiate(ItemTemplate);
+				return Instantiate(ItemTemplate);
 			case GameMode.Tutorial:
-				return (GameObject)Instantiate(ItemTemplateTutorial);
+				return Instantiate(ItemTemplateTutorial);
 			default:
 				throw new ArgumentOutOfRangeException();
 		}
@@ -284,9 +284,9 @@ public class LevelListController : MonoBehaviour {
 			ListRoot.transform.position = v3;
 			if (Math.Abs(ListRoot.transform.position.y - targetY) < 0.1)
 			{
-				var x = ListRoot.transform.position;
-				x.y = targetY;
-				ListRoot.transform.position = x;
+				var position = ListRoot.transform.position;
+				position.y = targetY;
+				ListRoot.transform.position = position;
 				mooving = false;
 			}
 		}

@@ -55,8 +55,8 @@ namespace GameCore
             {
                 NamedStorageStatic[NamedStorage[i].ItemName] = NamedStorage[i].Prefab;
             }
-            InstantiateNamedPrefabHelper = SC;
-            DelayHelper = SCDelay;
+            InstantiateNamedPrefabHelper = StartInstantiateNamedPrefab;
+            DelayHelper = StartDelay;
         }
 
         public static int? LastGameLevel;
@@ -151,15 +151,15 @@ namespace GameCore
             InstantiateNamedPrefabHelper(name, vector3, quaternion, waitBefore, waitAfter);
         }
 
-        void SC(string namep, Vector3 vector3, Quaternion quaternion, float waitBefore, float waitAfter)
+        void StartInstantiateNamedPrefab(string prefabName, Vector3 vector3, Quaternion quaternion, float waitBefore, float waitAfter)
         {
-            StartCoroutine(MyCorutine(namep, vector3, quaternion, waitBefore, waitAfter));
+            StartCoroutine(InstantiateNamedPrefabRoutine(prefabName, vector3, quaternion, waitBefore, waitAfter));
         }
 
-        private System.Collections.IEnumerator MyCorutine(string namep, Vector3 vector3, Quaternion quaternion, float waitBefore, float waitAfter)
+        private System.Collections.IEnumerator InstantiateNamedPrefabRoutine(string prefabName, Vector3 vector3, Quaternion quaternion, float waitBefore, float waitAfter)
         {
             yield return new WaitForSeconds(waitBefore);
-            var go = Instantiate(GetNamedPrefab(namep), vector3, quaternion);
+            var go = Instantiate(GetNamedPrefab(prefabName), vector3, quaternion);
             Destroy(go, waitAfter);
         }
 
@@ -169,7 +169,7 @@ namespace GameCore
             DelayHelper(waitSeconds, onFinish);
         }
 
-        void SCDelay(float waitSeconds, Action onFinish)
+        void StartDelay(float waitSeconds, Action onFinish)
         {
             if (Math.Abs(waitSeconds) < 0.001)
             {
@@ -177,11 +177,11 @@ namespace GameCore
             }
             else
             {
-                StartCoroutine(MyCorutineDelay(waitSeconds, onFinish));
+                StartCoroutine(DelayRoutine(waitSeconds, onFinish));
             }
         }
 
-        private System.Collections.IEnumerator MyCorutineDelay(float waitSeconds, Action onFinish)
+        private System.Collections.IEnumerator DelayRoutine(float waitSeconds, Action onFinish)
         {
             yield return new WaitForSeconds(waitSeconds);
             onFinish();
@@ -202,9 +202,7 @@ namespace GameCore
         {
             if (RetryPuzzlesCounter.ContainsKey(number))
             {
-                var value = RetryPuzzlesCounter[number];
-                value++;
-                RetryPuzzlesCounter[number] = value;
+                RetryPuzzlesCounter[number]++;
             }
             else
             {

@@ -692,12 +692,12 @@ namespace GameCore
                 new TupleX<Func<GameLevelSettings>, bool>(
                     delegate
                     {
-                        GameLevelSettings test = GetBasicSettings(3);
-                        test.UserInteractionEnabled = false;
-                        test.TutorialCanBeSkipped = false;
-                        test.TutorialScriptString = cInit + String.Format(fmtShowTutorialMessageWithImages,
+                        GameLevelSettings gameLevelSettings = GetBasicSettings(3);
+                        gameLevelSettings.UserInteractionEnabled = false;
+                        gameLevelSettings.TutorialCanBeSkipped = false;
+                        gameLevelSettings.TutorialScriptString = cInit + String.Format(fmtShowTutorialMessageWithImages,
                             "Congratulations!\r\n\r\nPuzzle Mode was Unlocked!") + "E0";
-                        return test;
+                        return gameLevelSettings;
                     }, false);
             yield return new TupleX<Func<GameLevelSettings>, bool>(() => GetBasicSettings(4), false);
             yield return new TupleX<Func<GameLevelSettings>, bool>(() => GetBasicSettings(5), false);
@@ -814,7 +814,7 @@ namespace GameCore
             foreach (FieldItems fieldItem in Enum.GetValues(typeof (FieldItems)))
                 if (!gotItems.Contains(fieldItem)) availableItems.Add(fieldItem);
 
-            var lnum = (byte) (lnumber/3);
+            var backgroundId = (byte) (lnumber/3);
             var useBlinkAnimation = false;
 
             var gameLevelSettings =
@@ -824,7 +824,7 @@ namespace GameCore
                     null,
                     null,
                     8f,
-                    false, 1f, moveAmount, GameMode.Puzzle, 0, true, false, lnum, false,
+                    false, 1f, moveAmount, GameMode.Puzzle, 0, true, false, backgroundId, false,
                     30f, 15f, false, 0f, 30f, 25, 35, GameMode.Puzzle)
                 {
                     SkipLevelNameAnimation = false
@@ -865,7 +865,7 @@ namespace GameCore
 
         private GameLevelSettings GetPuzzle01()
         {
-            var test =
+            var gameLevelSettings =
                 GetPuzzleBaseSettings(3,
                     new[]
                     {
@@ -876,11 +876,11 @@ namespace GameCore
                         , new FieldItem(1, 6, FieldItems.SmallGreen)
                         , new FieldItem(2, 2, FieldItems.XSmall)
                     }, 6);
-            test.UserInteractionEnabled = false;
-            test.TutorialCanBeSkipped = false;
-            test.TutorialScriptString = cInit + String.Format(fmtShowTutorialMessageWithImages,
+            gameLevelSettings.UserInteractionEnabled = false;
+            gameLevelSettings.TutorialCanBeSkipped = false;
+            gameLevelSettings.TutorialScriptString = cInit + String.Format(fmtShowTutorialMessageWithImages,
                 Localisation.GetTutorialTexts(Tutorials.Puzzle1)[0]) + "E0";
-            return test;
+            return gameLevelSettings;
         }
 
         private GameLevelSettings GetPuzzle02()
@@ -1238,33 +1238,33 @@ namespace GameCore
             sb.Append("W1");
             sb.AppendFormat(fmtMonsterImage, "Finger", 430, -805, 315, 315);
             sb.Append("W1");
-            sb.Append("A0'HideAll' ");
+            sb.Append(cHideAllImages);
             sb.Append(cMoveRightNormal3);
             sb.Append("W1");
             sb.AppendFormat(fmtMonsterImage, "Finger", -280, -805, 315, 315);
             sb.Append("W1");
-            sb.Append("A0'HideAll' ");
+            sb.Append(cHideAllImages);
             sb.Append(cMoveLeftNormal5);
             sb.Append("W1");
             sb.AppendFormat(fmtShowTutorialMessage, messages[i++]);
             sb.AppendFormat(fmtMonsterImage, "Finger", 150, -805, 315, 315);
             sb.Append("W1");
-            sb.Append("A0'HideAll' ");
+            sb.Append(cHideAllImages);
             sb.Append(cMoveRightNormal3);
             sb.Append("W1");
             sb.AppendFormat(fmtMonsterImage, "Finger", 150, -705, 315, 315);
             sb.Append("W1");
-            sb.Append("A0'HideAll' ");
+            sb.Append(cHideAllImages);
             sb.Append(cAction);
             sb.AppendFormat(fmtMonsterImage, "Player", 0, 425, 315, 315);
             sb.AppendFormat(fmtShowTutorialMessageWithImages, messages[i++]);
             sb.AppendFormat(fmtMonsterImage, "Finger", -150, -805, 315, 315);
             sb.Append("W1");
-            sb.Append("A0'HideAll' ");
+            sb.Append(cHideAllImages);
             sb.Append(cMoveLeftNormal2);
             sb.AppendFormat(fmtMonsterImage, "Finger", -150, -705, 315, 315);
             sb.Append("W1");
-            sb.Append("A0'HideAll' ");
+            sb.Append(cHideAllImages);
             sb.Append(cAction);
             if (Localisation.GetCurrentLanguage() == Supportedlanguages.Ru)
             {
@@ -1312,7 +1312,7 @@ namespace GameCore
                 6, false, null, null, 8f, false, 1f, null, GameMode.Adventure, 0, false, true, 0, false,
                 30f, 15f, false, 0f, 30f, 25, 35, GameMode.Adventure
                 );
-            gameLevelSettings.Name = gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.Chains);
+            gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.Chains);
             gameLevelSettings.PointsMax = 10;
             gameLevelSettings.TutorialCanBeSkipped = true;
             gameLevelSettings.ShowTutorialHeader = true;
@@ -1370,7 +1370,7 @@ namespace GameCore
                 30f, 15f, false, 0f, 30f, 25, 35, GameMode.Adventure
                 );
 
-            gameLevelSettings.Name = gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.FoodChains);
+            gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.FoodChains);
             gameLevelSettings.PointsMax = 10;
             gameLevelSettings.TutorialCanBeSkipped = true;
             gameLevelSettings.ShowTutorialHeader = true;
@@ -1443,7 +1443,7 @@ namespace GameCore
                 6, false, null, null, 8f, false, 1f, null, GameMode.Adventure, 0, false, true, 2, false,
                 30f, 15f, false, 0f, 30f, 25, 35, GameMode.Adventure
                 );
-            gameLevelSettings.Name = gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.DarkExplosive);
+            gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.DarkExplosive);
             gameLevelSettings.PointsMax = 25;
             gameLevelSettings.TutorialCanBeSkipped = true;
             gameLevelSettings.LineGenerationController = new LineGenerationController(0, 0, 0
@@ -1489,7 +1489,7 @@ namespace GameCore
                     null,
                     8f, false, 1f, null, GameMode.Adventure, 0, false, true, 3, false,
                     30f, 15f, false, 0f, 30f, 25, 35, GameMode.Adventure);
-            gameLevelSettings.Name = gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.SuperFoods);
+            gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.SuperFoods);
             gameLevelSettings.PointsMax = 15;
             gameLevelSettings.TutorialCanBeSkipped = true;
             gameLevelSettings.ShowTutorialHeader = true;
@@ -1541,7 +1541,7 @@ namespace GameCore
                     null,
                     8f, false, 1f, null, GameMode.Adventure, 0, false, true, 4, false,
                     30f, 15f, false, 0f, 30f, 25, 35, GameMode.Adventure);
-            gameLevelSettings.Name = gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.InfectedCreatures);
+            gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.InfectedCreatures);
             gameLevelSettings.PointsMax = 15;
             gameLevelSettings.TutorialCanBeSkipped = true;
             gameLevelSettings.ShowTutorialHeader = true;
@@ -1613,7 +1613,7 @@ namespace GameCore
                     null,
                     8f, false, 1f, null, GameMode.Adventure, 0, false, true, 5, false,
                     30f, 15f, false, 0f, 30f, 25, 35, GameMode.Adventure);
-            gameLevelSettings.Name = gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.BonusAnyColor);
+            gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.BonusAnyColor);
             gameLevelSettings.PointsMax = 15;
             gameLevelSettings.TutorialCanBeSkipped = true;
             gameLevelSettings.ShowTutorialHeader = true;
@@ -1661,7 +1661,7 @@ namespace GameCore
                     8f, false, 1f, null, GameMode.Adventure, 0, false, true, 6, false,
                     30f, 15f, false, 0f, 30f, 25, 35, GameMode.Adventure);
 
-            gameLevelSettings.Name = gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.Soda);
+            gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.Soda);
             gameLevelSettings.PointsMax = 15;
             gameLevelSettings.TutorialCanBeSkipped = true;
             gameLevelSettings.ShowTutorialHeader = true;
@@ -1711,7 +1711,7 @@ namespace GameCore
                     null,
                     8f, false, 1f, null, GameMode.Adventure, 0, false, true, 7, false,
                     30f, 15f, false, 0f, 30f, 25, 35, GameMode.Adventure);
-            gameLevelSettings.Name = gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.Wall);
+            gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.Wall);
             gameLevelSettings.PointsMax = 15;
             gameLevelSettings.LineGenerationController = new LineGenerationController(0, 0, 0, 0, 0, 0, 1, 0);
             gameLevelSettings.TutorialCanBeSkipped = true;
@@ -1768,7 +1768,7 @@ namespace GameCore
                     null,
                     8f, false, 1f, null, GameMode.Adventure, 0, false, true, 7, false,
                     30f, 15f, false, 0f, 30f, 25, 35, GameMode.Adventure);
-            gameLevelSettings.Name = gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.Pepper);
+            gameLevelSettings.Name = Localisation.GetTutorialName(Tutorials.Pepper);
             gameLevelSettings.PointsMax = 15;
             gameLevelSettings.TutorialCanBeSkipped = true;
             gameLevelSettings.ShowTutorialHeader = true;

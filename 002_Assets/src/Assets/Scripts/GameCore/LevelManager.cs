@@ -9,10 +9,10 @@ namespace GameCore
     {
         private ILevelsDataProvider dataProvider;
         private GameMode currentGameMode;
-        private IDictionary<GameMode, IEnumerator<GameLevelWrapper>> enumeratorD =
+        private IDictionary<GameMode, IEnumerator<GameLevelWrapper>> levelEnumerators =
          new Dictionary<GameMode, IEnumerator<GameLevelWrapper>>(2, new GameModeEnumComparer());
-        private bool working;
-        private bool working1;
+        private bool movingToNextLevel;
+        private bool endingGame;
         private bool restarting;
 
         public LevelManager()
@@ -25,14 +25,14 @@ namespace GameCore
         {
             get
             {
-                return enumeratorD[currentGameMode].Current.GetCurrentLevel();
+                return levelEnumerators[currentGameMode].Current.GetCurrentLevel();
             }
         }
         public GameLevelWrapper CurrentLevelWrapper
         {
             get
             {
-                return enumeratorD[currentGameMode].Current;
+                return levelEnumerators[currentGameMode].Current;
             }
         }
 
@@ -43,7 +43,7 @@ namespace GameCore
 
         public void AddLevels([JetBrains.Annotations.NotNull]IEnumerable<GameLevelWrapper> gls)
         {
-            enumeratorD[currentGameMode] = gls.GetEnumerator();
+            levelEnumerators[currentGameMode] = gls.GetEnumerator();
         }
         public void SkipLevelsUnitl(int lvlNumber)
         {
@@ -72,11 +72,11 @@ namespace GameCore
 
             while (true)
             {
-                var a = enumeratorD[mode];
-                if (!a.MoveNext())
+                var enumerator = levelEnumerators[mode];
+                if (!enumerator.MoveNext())
                 {
-                    a.Reset();
-                    a.MoveNext();
+                    enumerator.Reset();
+                    enumerator.MoveNext();
                     break;
                 }
                 if (lvlNumber > 0)
@@ -162,14 +162,14 @@ namespace GameCore
         }
         public void ReadyToNextLevel()
         {
-            if (working)
+            if (movingToNextLevel)
             {
                 return;
             }
 
-            working = true;
+            movingToNextLevel = true;
             GameLevel cl = CurrentLevel;
-            if (enumeratorD[currentGameMode].MoveNext())
+            if (levelEnumerators[currentGameMode].MoveNext())
             {
                 ServerLogic.InformServer(ServerLogMethod.StartLevel, currentGameMode.ToString(), CurrentLevel.Settings.Number.ToString());
 
@@ -192,34 +192,34 @@ namespace GameCore
                 }
             }
 
-            working = false;
+            movingToNextLevel = false;
         }
 
         public bool EndGameInProgress
         {
             get
             {
-                return working1 || restarting;
+                return endingGame || restarting;
             }
         }
-        public void EndGame(GameEndReason lgr, int score)
+        public void EndGame(GameEndReason reason, int score)
         {
-            if (working1 || restarting)
+            if (endingGame || restarting)
             {
                 return;
             }
 
-            working1 = true;
+            endingGame = true;
 
             if (PlayerLeftLifes > 0 &&
-                (lgr == GameEndReason.NoFreeLines || lgr == GameEndReason.TimeOut))
+                (reason == GameEndReason.NoFreeLines || reason == GameEndReason.TimeOut))
             {
                 PlayerLeftLifes--;
                 this.RestartLevel(score);
             }
             else
             {
-                if (lgr == GameEndReason.UserExitSave || lgr == GameEndReason.TutorialEnd)
+                if (reason == GameEndReason.UserExitSave || reason == GameEndReason.TutorialEnd)
                 {
                     GlobalSettings.MenuLevel = MenuLevel.MainMenu;
                 }
@@ -229,15 +229,15 @@ namespace GameCore
                 }
 
                 GlobalSettings.LastGameScore = GlobalSettings.LastGameScore + (CurrentLevel.IsTutorial ? 0 : score);
-                GlobalSettings.LastGameLevel = lgr == GameEndReason.NoFreeLines ||
-                                               lgr == GameEndReason.NoMoreMoves
+                GlobalSettings.LastGameLevel = reason == GameEndReason.NoFreeLines ||
+                                               reason == GameEndReason.NoMoreMoves
                         ? CurrentLevel.Settings.Number
                         : (int?)null;
-                GlobalSettings.LastGameMode = (GameMode)(lgr == GameEndReason.NoMoreMoves
-                        ? (int)GameMode.Puzzle
-                        : (int)GameMode.Adventure);
+                GlobalSettings.LastGameMode = reason == GameEndReason.NoMoreMoves
+                        ? GameMode.Puzzle
+                        : GameMode.Adventure;
 
-                if (lgr == GameEndReason.UserWinGame)
+                if (reason == GameEndReason.UserWinGame)
                 {
                     GameSettings.SetPuzzleSolvedTime(CurrentLevel.Settings.Number, (int)CurrentLevel.Stats.Time);
                 }
@@ -247,7 +247,7 @@ namespace GameCore
                 SceneManager.LoadScene("MainMenu");
             }
 
-            working1 = false;
+            endingGame = false;
         }
 
         public void Restart()

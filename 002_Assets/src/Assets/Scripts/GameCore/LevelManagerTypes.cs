@@ -9,7 +9,7 @@ namespace GameCore
         GameLevelWrapper CurrentLevelWrapper { get; }
         void PlayGameFromSpecifiedLevel(int lvlNumber, GameMode mode);
         void EndLevel();
-        void EndGame(GameEndReason lgr, int score = 0);
+        void EndGame(GameEndReason reason, int score = 0);
         void Restart();
         void RestartDone();
     }

@@ -24,15 +24,15 @@ namespace GameCore
 
         public GameLevel GetLevelNew()
         {
-            var level = levelSettingFunc();
+            var settings = levelSettingFunc();
 
 
-            if (Utils.IsNullOrEmpty(level.Name))
-                level.Name = LevelName;
+            if (Utils.IsNullOrEmpty(settings.Name))
+                settings.Name = LevelName;
 
-            level.Number = LevelNumber;
+            settings.Number = LevelNumber;
 
-            gl = new GameLevel(level);
+            gl = new GameLevel(settings);
             return gl;
         }
 
