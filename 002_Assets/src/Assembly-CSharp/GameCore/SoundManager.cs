@@ -154,12 +154,12 @@ namespace GameCore
             {
                 if (EffectsDict.ContainsKey(sound))
                 {
-                    List<AudioClip> query = EffectsDict[sound].Audio;
+                    List<AudioClip> clips = EffectsDict[sound].Audio;
                     var i = 0;
-                    if (query.Count > 1)
-                        i = UnityEngine.Random.Range(0, query.Count);
+                    if (clips.Count > 1)
+                        i = UnityEngine.Random.Range(0, clips.Count);
                     EffectsAudioSource.volume = EffectsDict[sound].Volume;
-                    EffectsAudioSource.PlayOneShot(query[i]);
+                    EffectsAudioSource.PlayOneShot(clips[i]);
                     lastPlayed = sound;
                     dt = 0;
                 }
@@ -180,14 +180,14 @@ namespace GameCore
             if (MuiscDict.ContainsKey(id))
             {
                 
-                List<AudioClip> query = MuiscDict[id];
+                List<AudioClip> clips = MuiscDict[id];
                 var i = 0;
-                if (query.Count > 1)
+                if (clips.Count > 1)
                 {
-                    i = UnityEngine.Random.Range(0, query.Count);
+                    i = UnityEngine.Random.Range(0, clips.Count);
                 }
                 BackgroundAudioSource.Stop();
-                BackgroundAudioSource.clip = query[i];
+                BackgroundAudioSource.clip = clips[i];
                 BackgroundAudioSource.loop = true;
                 BackgroundAudioSource.volume = 1;
                 BackgroundAudioSource.Play();

@@ -117,9 +117,7 @@ namespace GameCore.Tools
             var fullName = String.Format("Prefabs/{0}", name);
             var obj = Resources.Load(fullName, typeof(GameObject));
 
-            var gameObject = UnityEngine.Object.Instantiate(obj) as GameObject;
-
-            return gameObject;
+            return UnityEngine.Object.Instantiate(obj) as GameObject;
         }
 
         [CanBeNull]
@@ -132,8 +130,7 @@ namespace GameCore.Tools
             var gameObject = UnityEngine.Object.Instantiate(obj) as GameObject;
             if (gameObject == null) return null;
 
-            var ret = gameObject.GetComponent<T>();
-            return ret;
+            return gameObject.GetComponent<T>();
         }
         #endregion
 

@@ -25,14 +25,14 @@ namespace GameCore
             return Supportedlanguages.En;
         }
 
-        public static string[] GetTutorialTexts(Tutorials lvlid)
+        public static string[] GetTutorialTexts(Tutorials tutorial)
         {
-            return TutorialsTexts.TextsData[Localisation.GetCurrentLanguage()][lvlid].Select(c => c.ToUpper()).ToArray();
+            return TutorialsTexts.TextsData[Localisation.GetCurrentLanguage()][tutorial].Select(c => c.ToUpper()).ToArray();
         }
 
-        public static string GetTutorialName(Tutorials lvlid)
+        public static string GetTutorialName(Tutorials tutorial)
         {
-            return TutorialsTexts.TutorialNames[Localisation.GetCurrentLanguage()][lvlid].ToUpper();
+            return TutorialsTexts.TutorialNames[Localisation.GetCurrentLanguage()][tutorial].ToUpper();
         }
 
         public static string GetString(CommonStrings cs)

@@ -100,19 +100,19 @@ namespace GameCore
 
             if (RectTransform != null && ObjectsSizes != null && ObjectsSizes.Count > 0)
             {
-                var sizecollectionItem = ObjectsSizes.FirstOrDefault(c => c.Lang == Localisation.GetCurrentLanguage());
-                if (sizecollectionItem != null)
+                var objectSizesItem = ObjectsSizes.FirstOrDefault(c => c.Lang == Localisation.GetCurrentLanguage());
+                if (objectSizesItem != null)
                 {
-                    if (sizecollectionItem.OvveridePosXY)
+                    if (objectSizesItem.OvveridePosXY)
                     {
-                        RectTransform.SetPositionOfPivot(new Vector2(sizecollectionItem.PosX, sizecollectionItem.PosY));        
+                        RectTransform.SetPositionOfPivot(new Vector2(objectSizesItem.PosX, objectSizesItem.PosY));        
 
                     }
 
-                    if (sizecollectionItem.OvverideWH)
+                    if (objectSizesItem.OvverideWH)
                     {
-                        RectTransform.SetWidth(sizecollectionItem.Width);
-                        RectTransform.SetHeight(sizecollectionItem.Heigh);
+                        RectTransform.SetWidth(objectSizesItem.Width);
+                        RectTransform.SetHeight(objectSizesItem.Heigh);
                     }
                 }
             }
