@@ -58,9 +58,9 @@ public static class Scenes
         c.ScrollRect = scroll;
         c.LoadingPanel = loading;
         c.Tutorials = Enumerable.Range(0, 10)
-            .Select(i => new TutorialListItemHelper { Id = i + 1, Name = (Tutorials)i, Icon = Sp("Tutorial" + i) }).ToArray();
-        c.StarFill = Sp("StarFill");
-        c.StarEmpty = Sp("StarEmpty");
+            .Select(i => new TutorialListItemHelper { Id = i + 1, Name = (Tutorials)i, Icon = BlankSprite("Tutorial" + i) }).ToArray();
+        c.StarFill = BlankSprite("StarFill");
+        c.StarEmpty = BlankSprite("StarEmpty");
         scrollUp.onClick.AddListener(() => c.MoveContentPane(-2f));
         scrollDown.onClick.AddListener(() => c.MoveContentPane(2f));
     }
@@ -140,7 +140,7 @@ public static class Scenes
         bg.BGMain = Child("BGMain", bg.gameObject).AddComponent<SpriteRenderer>();
         bg.BGHeader = Child("BGHeader", bg.gameObject).AddComponent<SpriteRenderer>();
         bg.Backgrounds = Enumerable.Range(0, 8)
-            .Select(i => new InGameBGController.BGItem { Main = Sp("backgr" + i), Header = Sp("backgr" + i + "_header") }).ToList();
+            .Select(i => new InGameBGController.BGItem { Main = BlankSprite("backgr" + i), Header = BlankSprite("backgr" + i + "_header") }).ToList();
 
         var lianas = new GameObject("Lianas").AddComponent<LianasController>();
         lianas.RowHighlights = Enumerable.Range(0, 7)
@@ -164,11 +164,11 @@ public static class Scenes
         skip.gameObject.SetActive(false);
         var pause = Ui("PauseMenu", canvas, false);
         var cont = Btn("Continue", pause, null, CommonStrings.PauseContinue);
-        var restart = Btn("Restart", pause, null, CommonStrings.PauseRestart);
-        var exit = Btn("MainMenu", pause, null, CommonStrings.PauseMainMenu);
+        var pauseRestart = Btn("Restart", pause, null, CommonStrings.PauseRestart);
+        var pauseMainMenu = Btn("MainMenu", pause, null, CommonStrings.PauseMainMenu);
         var loose = Ui("LooseGameMenu", canvas, false);
-        var restart2 = Btn("Restart", loose, null, CommonStrings.PauseRestart);
-        var exit2 = Btn("MainMenu", loose, null, CommonStrings.PauseMainMenu);
+        var lossRestart = Btn("Restart", loose, null, CommonStrings.PauseRestart);
+        var lossMainMenu = Btn("MainMenu", loose, null, CommonStrings.PauseMainMenu);
 
         var lb = new GameObject("LevelBuilder").AddComponent<LevelBuilder>();
         lb.BoardMove = Clip("BoardMove");
@@ -180,8 +180,8 @@ public static class Scenes
         lb.StackImage = stack;
         skip.onClick.AddListener(lb.TutorialSkipOnClick);
         cont.onClick.AddListener(lb.ContinueOnPress);
-        foreach (var b in new[] { restart, restart2 }) b.onClick.AddListener(lb.RestartOnPress);
-        foreach (var b in new[] { exit, exit2 }) b.onClick.AddListener(lb.SaveAndExitOnPress);
+        foreach (var b in new[] { pauseRestart, lossRestart }) b.onClick.AddListener(lb.RestartOnPress);
+        foreach (var b in new[] { pauseMainMenu, lossMainMenu }) b.onClick.AddListener(lb.SaveAndExitOnPress);
     }
 
     // Names of the images the tutorial scripts of GameLevelsData show (fmtMonsterImage).
@@ -238,25 +238,25 @@ public static class Scenes
     // the grab speed multiplier and the clips' animation events.
     static void PlayerAnimator(Animator a)
     {
-        var idle = a.AddState("InitState", 1f, true, Smb<PlayerIdleBehavior>(), Reset(left: true, right: true, missing: true));
-        a.AddState("PushaBecomeFull", 0.4f, false, Smb<EatBehaviorBecomeFull>()).speedParameter = "GrabSpeedMulti";
+        var idle = a.AddState("InitState", 1f, true, StateBehaviour<PlayerIdleBehavior>(), ResetAfterMove(left: true, right: true, missing: true));
+        a.AddState("PushaBecomeFull", 0.4f, false, StateBehaviour<EatBehaviorBecomeFull>()).speedParameter = "GrabSpeedMulti";
         a.AddState("PushaBecomeEmpty", 0.4f, false, (StateMachineBehaviour)ScriptableObject.CreateInstance("EatBehaviorBecomeEmpty"))
             .speedParameter = "GrabSpeedMulti";
-        var eatAfterGrab = a.AddState("EatBonusAfterGrubOnFly", 0.4f, false, Smb<EatBehavior>(), Reset(eating: true))
+        var eatAfterGrab = a.AddState("EatBonusAfterGrubOnFly", 0.4f, false, StateBehaviour<EatBehavior>(), ResetAfterMove(eating: true))
             .AddEvent(0f, "BeginEat").AddEvent(0.9f, "EndEat").AddEvent(0.99f, "OnGrabBonusEnd");
-        var grab = a.AddState("GrabBonusOnFly", 1f, false, Smb<BonusGabOnFlyBehaviour>()).AddTransition("MissingBonus", idle);
+        var grab = a.AddState("GrabBonusOnFly", 1f, false, StateBehaviour<BonusGabOnFlyBehaviour>()).AddTransition("MissingBonus", idle);
         grab.next = eatAfterGrab;
-        a.AddState("EatBonus", 0.3f, false, Smb<EatBehavior>(), Reset(eating: true))
+        a.AddState("EatBonus", 0.3f, false, StateBehaviour<EatBehavior>(), ResetAfterMove(eating: true))
             .AddEvent(0f, "BeginEat").AddEvent(0.9f, "EndEat").AddEvent(0.99f, "OnGrabBonusEnd");
         a.AddState("Player01EndGameWin", 1f, true);
         a.defaultState = idle;
     }
 
-    static T Smb<T>() where T : StateMachineBehaviour => ScriptableObject.CreateInstance<T>();
+    static T StateBehaviour<T>() where T : StateMachineBehaviour => ScriptableObject.CreateInstance<T>();
 
-    static ResetAfterMoveBH Reset(bool left = false, bool right = false, bool eating = false, bool missing = false)
+    static ResetAfterMoveBH ResetAfterMove(bool left = false, bool right = false, bool eating = false, bool missing = false)
     {
-        var r = Smb<ResetAfterMoveBH>();
+        var r = StateBehaviour<ResetAfterMoveBH>();
         r.IsLeft = left;
         r.IsRight = right;
         r.IsEating = eating;
@@ -271,7 +271,7 @@ public static class Scenes
             if (t != FieldItems.ActionBonus)
                 gs.MonsterStorage.Add(new MonsterStorageItem
                 {
-                    MonsterType = t, IconForStack = Sp(t + "Icon"),
+                    MonsterType = t, IconForStack = BlankSprite(t + "Icon"),
                     Sprites = States(t.ToString(), t >= FieldItems.SmallRed && t <= FieldItems.StandartPurpure)
                 });
         foreach (var b in new[] { BonusType.Apple, BonusType.Pepper, BonusType.Soda })
@@ -297,7 +297,7 @@ public static class Scenes
                 continue;
             list.Add(new SpriteStateItem
             {
-                State = s, FrameDelay = 0.1f, Sprites = new[] { Sp(name + s + "0"), Sp(name + s + "1") },
+                State = s, FrameDelay = 0.1f, Sprites = new[] { BlankSprite(name + s + "0"), BlankSprite(name + s + "1") },
                 PlayOnce = s is not (FieldItemMB.ItemVisualState.Idle or FieldItemMB.ItemVisualState.IdleFull or FieldItemMB.ItemVisualState.MoveLine)
             });
         }
@@ -326,7 +326,7 @@ public static class Scenes
     static GameObject Drop(string name)
     {
         var go = new GameObject(name);
-        go.AddComponent<SpriteRenderer>().sprite = Sp(name);
+        go.AddComponent<SpriteRenderer>().sprite = BlankSprite(name);
         go.AddComponent<Rigidbody2D>().gravityScale = 0;
         var box = go.AddComponent<BoxCollider2D>();
         box.size = new Vector2(0.08f, 0.08f);
@@ -361,7 +361,7 @@ public static class Scenes
         new FontCollectionItem { Lang = Supportedlanguages.Ru, Font = new Font { name = set + "Ru" }, FontMaterial = new Material() }
     };
 
-    static Sprite Sp(string name) => new Sprite { name = name };
+    static Sprite BlankSprite(string name) => new Sprite { name = name };
     static AudioClip Clip(string name) => new AudioClip { name = name };
 
     static GameObject Child(string name, GameObject parent)

@@ -115,7 +115,7 @@ public static class ScreenText
         var row = GlobalSettings.Player1Row;
         var mouth = level.StackItem == null ? "empty"
             : level.StackItem.ItemType == FieldItems.ActionBonus ? level.StackItem.ItemBonusType.ToString() : level.StackItem.ItemType.ToString();
-        sb.AppendLine(new string(' ', 5 + 4 * row) + $"^ player (column {row}), mouth: {mouth}, {AnimatorState(player)}");
+        sb.AppendLine(new string(' ', 5 + 4 * row) + $"^ player (column {row}), mouth: {mouth}, {PlayerAnimation(player)}");
         var drops = level.BonusRegistry.SelectMany(p => p.Value).Where(d => d != null)
             .Select(d => $"{d.Kind}{(d.Kind == DroppedScoreItemMB.DropKind.Jewel ? "(" + d.Points + ")" : "")} column {d.Row} y {d.transform.position.y:0.00}")
             .ToList();
@@ -145,7 +145,7 @@ public static class ScreenText
     static readonly string[] PlayerStates =
         { "InitState", "PushaBecomeFull", "PushaBecomeEmpty", "GrabBonusOnFly", "EatBonus", "EatBonusAfterGrubOnFly", "Player01EndGameWin" };
 
-    static string AnimatorState(PlayerMB player)
+    static string PlayerAnimation(PlayerMB player)
     {
         var a = player == null ? null : player.GetComponent<Animator>();
         if (a == null) return "";

@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 1-10 and 12 of issue 6, played as the host plays them: typed commands on the scenes it builds, seed 1.
+// The game played as the host plays it: typed commands on the scenes it builds, seed 1.
 public class JobTests : IDisposable
 {
     readonly StringBuilder log = new StringBuilder();
@@ -52,12 +52,12 @@ public class JobTests : IDisposable
     static string Row(int y) => string.Concat(Enumerable.Range(0, Level.GameLines).Select(x => At(x, y) == null ? '.' : "trgvpadws"[(int)At(x, y).ItemType]));
 
     // Plays on (closing tutorial messages with OK unless told not to) until done; false if the time ran out first.
-    bool Until(Func<bool> done, float seconds = 60, bool ok = true)
+    bool Until(Func<bool> done, float seconds = 60, bool clickOk = true)
     {
         for (var t = 0f; !done(); t += 0.25f)
         {
             if (t > seconds) return false;
-            if (!ok || Run("click OK").StartsWith("??")) Run("wait 0.25");
+            if (!clickOk || Run("click OK").StartsWith("??")) Run("wait 0.25");
         }
         return true;
     }
@@ -79,15 +79,15 @@ public class JobTests : IDisposable
             .OrderBy(d => d.transform.position.y).FirstOrDefault();
         if (drop != null) return drop.Row == Column ? "wait 0.25" : Go(drop.Row);
         var lines = Enumerable.Range(0, Level.GameLines).ToList();
-        var spare = lines.Where(b => Lowest(b) == null).DefaultIfEmpty(-1).First();
-        int Eater(FieldItem food) => lines.Where(b => Lowest(b) != null && Lowest(b) != food && food.CanBeEatenBy(Lowest(b)))
-            .OrderByDescending(b => Lowest(b).FoodLevel).ThenBy(b => Math.Abs(b - Column)).DefaultIfEmpty(-1).First();
+        var spare = lines.Where(x => Lowest(x) == null).DefaultIfEmpty(-1).First();
+        int Eater(FieldItem food) => lines.Where(x => Lowest(x) != null && Lowest(x) != food && food.CanBeEatenBy(Lowest(x)))
+            .OrderByDescending(x => Lowest(x).FoodLevel).ThenBy(x => Math.Abs(x - Column)).DefaultIfEmpty(-1).First();
         var to = Level.StackItem == null ? -1 : Eater(Level.StackItem) < 0 ? spare : Eater(Level.StackItem);
         if (Level.StackItem == null)
         {
-            var movable = lines.Where(a => Lowest(a) != null && Lowest(a).CanBeMooved).ToList();
-            to = movable.Where(a => Eater(Lowest(a)) >= 0).OrderBy(a => Math.Abs(a - Column)).DefaultIfEmpty(
-                spare < 0 ? -1 : movable.OrderByDescending(a => Enumerable.Range(0, 7).Count(y => At(a, y) != null)).DefaultIfEmpty(-1).First()).First();
+            var movable = lines.Where(x => Lowest(x) != null && Lowest(x).CanBeMooved).ToList();
+            to = movable.Where(x => Eater(Lowest(x)) >= 0).OrderBy(x => Math.Abs(x - Column)).DefaultIfEmpty(
+                spare < 0 ? -1 : movable.OrderByDescending(x => Enumerable.Range(0, 7).Count(y => At(x, y) != null)).DefaultIfEmpty(-1).First()).First();
         }
         return to < 0 ? "wait 0.5" : to == Column ? "fire" : Go(to);
     }
@@ -96,7 +96,7 @@ public class JobTests : IDisposable
     static int Stars(Transform item) => item.Find("StarPuzzlePanel").GetComponentsInChildren<Image>().Count(i => i.sprite.name == "StarFill");
 
     [Fact]
-    public void Job1_TheLevelListOfEachMode_ChoosingALevelStartsIt_EscapeGoesToTheMainMenu()
+    public void TheLevelListOfEachMode_ChoosingALevelStartsIt_EscapeGoesToTheMainMenu()
     {
         Start(GameMode.Adventure);
         GameSettings.SetLastLevelNumber(GameMode.Puzzle, 2, PuzzleStar.Two);
@@ -135,7 +135,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job2_AnAdventureLevel_LinesDrop_FeedingPopsCreatures_CaughtJewelsWinItAndSaveProgress()
+    public void AnAdventureLevel_LinesDrop_FeedingPopsCreatures_CaughtJewelsWinItAndSaveProgress()
     {
         Start(GameMode.Adventure);
         Run("1");
@@ -187,7 +187,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job2_TheLevelIsLostWhenTheCreaturesReachThePlayer_TheLossMenuRestartsIt()
+    public void TheLevelIsLostWhenTheCreaturesReachThePlayer_TheLossMenuRestartsIt()
     {
         Start(GameMode.Adventure);
         Run("1", "click Skip", "wait 2");
@@ -208,7 +208,7 @@ public class JobTests : IDisposable
     // A jewel caught while creatures' moves into or out of the mouth wait for the mouth's animation (EatBehavior):
     // the eating ends the first, the others wait for theirs.
     [Fact]
-    public void Job2_ACaughtJewelEndsOneWaitingMoveAndLeavesTheRest()
+    public void ACaughtJewelEndsOneWaitingMoveAndLeavesTheRest()
     {
         Start(GameMode.Puzzle);
         Run("2", "wait 1");
@@ -222,7 +222,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job3_APuzzle_ItsFixedField_MovesCounted_AClearedFieldWinsThreeStars()
+    public void APuzzle_ItsFixedField_MovesCounted_AClearedFieldWinsThreeStars()
     {
         Start(GameMode.Puzzle);
         Run("1");
@@ -246,7 +246,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job3_OutOfMovesLosesThePuzzle_ARetryAndASlowWinCostAStarEach()
+    public void OutOfMovesLosesThePuzzle_ARetryAndASlowWinCostAStarEach()
     {
         Start(GameMode.Puzzle);
         Run("1");
@@ -271,7 +271,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job4_ATutorialPlaysItsScript_MessagesClosedWithOK_ThenTheNextTutorialStarts()
+    public void ATutorialPlaysItsScript_MessagesClosedWithOK_ThenTheNextTutorialStarts()
     {
         Start(GameMode.Tutorial);
         Run("1");
@@ -302,7 +302,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job4_SkippingGoesOnToTheNextTutorial_AScriptEndingItsTutorialModeLetsTheLevelPlayOn()
+    public void SkippingGoesOnToTheNextTutorial_AScriptEndingItsTutorialModeLetsTheLevelPlayOn()
     {
         Start(GameMode.Tutorial);
         Run("9", "click Skip");
@@ -322,7 +322,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job5_ThePauseMenu_Continue_RestartCountsAPuzzleRetry_SaveAndExit()
+    public void ThePauseMenu_Continue_RestartCountsAPuzzleRetry_SaveAndExit()
     {
         Start(GameMode.Puzzle);
         Run("2", "wait 1");
@@ -353,7 +353,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job5_PausingATutorialHidesItsMessageAndSkip_ContinueBringsThemBack()
+    public void PausingATutorialHidesItsMessageAndSkip_ContinueBringsThemBack()
     {
         Start(GameMode.Adventure);
         Run("1", "wait 1");
@@ -367,7 +367,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job6_SuperFoods_ABonusCreatureDropsItsFood_AppleSodaAndPepperSpatAtCreatures()
+    public void SuperFoods_ABonusCreatureDropsItsFood_AppleSodaAndPepperSpatAtCreatures()
     {
         Start(GameMode.Tutorial);
         Run("5");
@@ -406,7 +406,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job7_InfectedCreatures_PutByTheScript_DropMushrooms_PassItOnWhenEaten()
+    public void InfectedCreatures_PutByTheScript_DropMushrooms_PassItOnWhenEaten()
     {
         Start(GameMode.Tutorial);
         Run("6");
@@ -423,11 +423,11 @@ public class JobTests : IDisposable
 
     // No free level has infection on (the full game's level 13 has): its own settings, on the game scene.
     [Fact]
-    public void Job7_OnALevelWithInfection_ItSpreads_HoldingAnInfectedCreatureCostsPoints()
+    public void OnALevelWithInfection_ItSpreads_HoldingAnInfectedCreatureCostsPoints()
     {
         Start(GameMode.Adventure);
-        var data = typeof(GameLevelsData).GetMethod("GetBasicSettings", BindingFlags.Instance | BindingFlags.NonPublic);
-        var settings = (GameLevelSettings)data.Invoke(new GameLevelsData(), new object[] { 12 });
+        var getBasicSettings = typeof(GameLevelsData).GetMethod("GetBasicSettings", BindingFlags.Instance | BindingFlags.NonPublic);
+        var settings = (GameLevelSettings)getBasicSettings.Invoke(new GameLevelsData(), new object[] { 12 });
         Assert.True(settings.IllItemsAllowed && settings.BonusGenerationEnabled);
         settings.Name = "LEVEL 13";
         GlobalSettings.LevelManager = new Field.Levels { CurrentLevel = new GameLevel(settings) };
@@ -462,7 +462,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job8_SpecialCreatures_ABomberPopsAllAround_AMulticolorLinksChains_ABlockerFalls()
+    public void SpecialCreatures_ABomberPopsAllAround_AMulticolorLinksChains_ABlockerFalls()
     {
         Start(GameMode.Tutorial);
         Run("4");
@@ -486,7 +486,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job9_TheLastLevelWonEndsTheGame_TheLevelListReadsTheSavedProgressBack()
+    public void TheLastLevelWonEndsTheGame_TheLevelListReadsTheSavedProgressBack()
     {
         Start(GameMode.Puzzle);
         Run("10");
@@ -508,7 +508,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job10_EffectsAndMusicPerLevel_TheMusicFadesOut_TheMusicSettingOffAndOn()
+    public void EffectsAndMusicPerLevel_TheMusicFadesOut_TheMusicSettingOffAndOn()
     {
         Start(GameMode.Tutorial);
         var music = GameObject.Find("SoundManager/Music").GetComponent<AudioSource>();
@@ -541,7 +541,7 @@ public class JobTests : IDisposable
     }
 
     [Fact]
-    public void Job12_BackgroundPerLevel_VinesPerLineCount_TheRowHighlight_AMessageOnTheField()
+    public void BackgroundPerLevel_VinesPerLineCount_TheRowHighlight_AMessageOnTheField()
     {
         Start(GameMode.Tutorial);
         Run("9");

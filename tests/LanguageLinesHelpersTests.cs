@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 11 (localisation), 13 (line generation) and 14 (helpers), through the first commit's own code.
+// Localisation, line generation and the helpers, through the game's own code.
 public class LanguageLinesHelpersTests : IDisposable
 {
     public void Dispose() => Field.Done();
@@ -16,7 +16,7 @@ public class LanguageLinesHelpersTests : IDisposable
     public LanguageLinesHelpersTests() => Field.Scene();
 
     [Fact]
-    public void Job11_StringsAndTutorialTextsFollowTheSystemLanguage_ALocalizatorSetsItsLabel()
+    public void StringsAndTutorialTextsFollowTheSystemLanguage_ALocalizatorSetsItsLabel()
     {
         Assert.Equal("CONTINUE", Localisation.GetString(CommonStrings.PauseContinue));
         Assert.StartsWith("CREATURES OF THE SAME COLOR", Localisation.GetTutorialTexts(Tutorials.Chains)[0]);
@@ -54,7 +54,7 @@ public class LanguageLinesHelpersTests : IDisposable
     static int Count(IEnumerable<FieldItems> items, params FieldItems[] types) => items.Count(types.Contains);
 
     [Fact]
-    public void Job13_LinesComeInTheLevelsProportions_PatternsMatchWidthAndVariation()
+    public void LinesComeInTheLevelsProportions_PatternsMatchWidthAndVariation()
     {
         var gen = Level1().Settings.LineGenerationController;
         var sizes = new[] { FieldItems.XSmall, FieldItems.SmallGreen, FieldItems.StandartViolet }; // level 1: one colour a size
@@ -79,11 +79,11 @@ public class LanguageLinesHelpersTests : IDisposable
     [InlineData(12, new byte[] { 7, 8, 100, 7, 100, 0, 0, 0 }, FieldItems.SmallGreen, 4)] // that many of it
     [InlineData(30, new byte[] { 7, 8, 100, 7, 100, 0, 0, 0 }, FieldItems.SmallGreen, 6)] // a whole line of it
     [InlineData(12, new byte[] { 2, 0, 0, 0, 0, 0, 1, 0 }, FieldItems.BonusWall, 1)] // one blocker
-    public void Job13_ALineCorrectsTheFieldsProportions(int tiny, byte[] f, FieldItems made, int count)
+    public void ALineCorrectsTheFieldsProportions(int tiny, byte[] frequencies, FieldItems made, int count)
     {
         Field.Level(Enumerable.Range(0, 6).Select(x => new string('t', tiny / 6)).ToArray());
         GlobalSettings.Input = new GameObject("KBInput").AddComponent<KBInput>();
-        var gen = new LineGenerationController(f[0], f[1], f[2], f[3], f[4], f[5], f[6], f[7]);
+        var gen = new LineGenerationController(frequencies[0], frequencies[1], frequencies[2], frequencies[3], frequencies[4], frequencies[5], frequencies[6], frequencies[7]);
         gen.GenerateInitialLines(6, 1, 0); // as LevelBuilder starts a level
         var line = gen.GenerateLine(6, 1, true);
         Assert.Equal(6, line.Count);
@@ -91,7 +91,7 @@ public class LanguageLinesHelpersTests : IDisposable
     }
 
     [Fact]
-    public void Job14_Helpers()
+    public void TheToolsHelpers_ZDebugIF_AndTongueMathConvertBothWays()
     {
         var list = Enumerable.Range(0, 20).ToList();
         list.Shuffle();

@@ -43,7 +43,7 @@ public class LevelRulesTests : IDisposable
         }
     }
 
-    // Issue 5: the put-bonus (S) and infect (Z) commands reach the creature at the x;y their script names.
+    // The put-bonus (S) and infect (Z) commands reach the creature at the x;y their script names.
     [Fact]
     public void SuperFoodAndInfectionTutorialsPutThemIntoTheCreaturesTheirScriptsName()
     {

@@ -1,4 +1,4 @@
-// Stands in for the game's ad service (a banner ad unit from the ad network's SDK, not in the first commit):
+// Stands in for the game's ad service (a banner ad unit from the ad network's SDK, not among the game's sources):
 // a banner is requested, shown and hidden; nothing is loaded or displayed.
 namespace GameCore
 {

@@ -1,4 +1,4 @@
-// Stands in for the game's analytics server (not in the first commit): each event is written to the log instead of sent.
+// Stands in for the game's analytics server (not among the game's sources): each event is written to the log instead of sent.
 using GameCore.Enums;
 using UnityEngine;
 
